@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using System.Data.SqlClient;
 
 using GrafTrac;
-using GrafTrac.API;
+using static GrafTrac.API;
 
 
 internal static class LIB_DBTools

@@ -61,6 +61,27 @@ internal static class LIB_FileTools
         return RTFL_ErrorText == "";
     }
 
+    public static bool WriteTextFileLines(string WTFL_TextFileFQP, string[] WTFL_TextFileLines, out string WTFL_ErrorText)
+    {
+        try
+        {
+            System.IO.File.WriteAllLines(WTFL_TextFileFQP, WTFL_TextFileLines);
+            WTFL_ErrorText = "";
+        }
+        catch (Exception e)
+        {
+            WTFL_ErrorText = e.Message;
+        }
+
+        return WTFL_ErrorText == "";
+    }
+
+    public static void CreateDirectory(string CD_DirectoryFQP)
+    {
+        // Creates any missing parent folders too; a folder that exists already is no error.
+        System.IO.Directory.CreateDirectory(CD_DirectoryFQP);
+    }
+
     public static bool GetFileSize(string GFS_FileFQP, out uint GFS_FileSize, out string GFS_ErrorText)
     {
         try

@@ -7,7 +7,7 @@ using System;
 // Parse String
 // Strip Chars From String
 
-internal static class LIB_GenTools
+internal static partial class LIB_GenTools
 {
     public static int ParseString(string PS_StringToParse, string PS_DelimChars, out string[] PS_StringComponentSet)
     {

@@ -380,7 +380,7 @@ static class SRC_DataFileTools
             bool ManufacturerIdFound = false;
             while ((ManufacturerIdSupportedSetIndx < ManufacturerIdSupportedSetIndxLimit) && (ManufacturerIdFound != true))
             {
-                if (ManufacturerIdSupportedSet[0].Contains(ManufacturerIdSupportedSet[ManufacturerIdSupportedSetIndx]))
+                if (LeaderLineCheckSet[0].Contains(ManufacturerIdSupportedSet[ManufacturerIdSupportedSetIndx]))
                 {
                     ManufacturerIdFound = true;
                 }

@@ -5,7 +5,7 @@ using System.IO;
 /// Static helpers for cursor swapping, splitting text by delimiter characters, turning a char
 /// buffer into a string and finding a string in an array.
 /// </summary>
-public class LIB_GenTools
+internal static partial class LIB_GenTools
 {
   //===============================================================
 

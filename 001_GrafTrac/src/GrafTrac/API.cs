@@ -319,7 +319,9 @@ namespace GrafTrac
         public enum GraphYAxisIDType
         {
             YAxis_TemperatureHumidity = 0,
-            YAxis_Irradiance
+            YAxis_Irradiance,
+            GraphYAxisID_PRIMARY = YAxis_TemperatureHumidity,
+            GraphYAxisID_AUX = YAxis_Irradiance
         }
 
         /// <summary>
@@ -647,7 +649,8 @@ namespace GrafTrac
             MainChart,
             NavChart,
             AllExceptLegend,
-            All
+            All,
+            ExportImage = All
         }
 
         // ****************************************************************************
