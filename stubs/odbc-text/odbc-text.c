@@ -10,8 +10,7 @@
  * Build: gcc -shared -fPIC -O2 -Wall -o libodbctext.so odbc-text.c
  * Register (odbcinst.ini in the folder named by $ODBCSYSINI):
  *   [Microsoft Text Driver (*.txt; *.csv)]
- *   Driver=/abs/path/libodbctext.so
- * Set ODBCTEXT_TRACE=1 to log each call to stderr. */
+ *   Driver=/abs/path/libodbctext.so */
 #include <sql.h>
 #include <sqlext.h>
 #include <ctype.h>
@@ -23,13 +22,6 @@
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
-
-static int tracing(void)
-{
-   static int on = -1;
-   return on < 0 ? (on = getenv("ODBCTEXT_TRACE") != NULL) : on;
-}
-#define TR(...) do { if (tracing()) { fprintf(stderr, "odbc-text: " __VA_ARGS__); fputc('\n', stderr); } } while (0)
 
 enum { H_ENV = 1, H_DBC, H_STMT };
 enum { T_TEXT, T_SHORT, T_LONG, T_SINGLE, T_DOUBLE, T_DATE };
@@ -103,7 +95,6 @@ static SQLRETURN diag(Head *h, SQLRETURN rc, const char *state, const char *fmt,
    memcpy(h->d.state, state, 6);
    h->d.native = 0;
    h->d.set = 1;
-   TR("  -> %s %s", state, h->d.msg);
    return rc;
 }
 #define FAIL(h, st, ...) diag((Head *)(h), SQL_ERROR, st, __VA_ARGS__)
@@ -551,7 +542,6 @@ SQLRETURN SQL_API SQLAllocHandle(SQLSMALLINT type, SQLHANDLE in, SQLHANDLE *out)
 {
    static const size_t size[] = { 0, sizeof(Env), sizeof(Dbc), sizeof(Stmt) };
    Head *h;
-   TR("SQLAllocHandle %d", type);
    if (!out) return SQL_ERROR;
    *out = SQL_NULL_HANDLE;
    if (type < SQL_HANDLE_ENV || type > SQL_HANDLE_STMT) return SQL_ERROR;
@@ -577,14 +567,12 @@ static SQLRETURN free_handle(SQLSMALLINT type, SQLHANDLE h)
 
 SQLRETURN SQL_API SQLFreeHandle(SQLSMALLINT type, SQLHANDLE h)
 {
-   TR("SQLFreeHandle %d", type);
    return free_handle(type, h);
 }
 
 SQLRETURN SQL_API SQLSetEnvAttr(SQLHENV h, SQLINTEGER attr, SQLPOINTER val, SQLINTEGER len)
 {
    Env *e = (Env *)head(h, H_ENV);
-   TR("SQLSetEnvAttr %d", (int)attr);
    if (!e) return SQL_INVALID_HANDLE;
    if (attr == SQL_ATTR_ODBC_VERSION) e->ver = (SQLINTEGER)(SQLLEN)val;
    return SQL_SUCCESS;
@@ -593,7 +581,6 @@ SQLRETURN SQL_API SQLSetEnvAttr(SQLHENV h, SQLINTEGER attr, SQLPOINTER val, SQLI
 SQLRETURN SQL_API SQLGetEnvAttr(SQLHENV h, SQLINTEGER attr, SQLPOINTER val, SQLINTEGER cap, SQLINTEGER *len)
 {
    Env *e = (Env *)head(h, H_ENV);
-   TR("SQLGetEnvAttr %d", (int)attr);
    if (!e) return SQL_INVALID_HANDLE;
    if (val) *(SQLINTEGER *)val = attr == SQL_ATTR_ODBC_VERSION ? e->ver : attr == SQL_ATTR_OUTPUT_NTS ? SQL_TRUE : 0;
    if (len) *len = sizeof(SQLINTEGER);
@@ -602,14 +589,12 @@ SQLRETURN SQL_API SQLGetEnvAttr(SQLHENV h, SQLINTEGER attr, SQLPOINTER val, SQLI
 
 SQLRETURN SQL_API SQLSetConnectAttr(SQLHDBC h, SQLINTEGER attr, SQLPOINTER val, SQLINTEGER len)
 {
-   TR("SQLSetConnectAttr %d", (int)attr);
    return head(h, H_DBC) ? SQL_SUCCESS : SQL_INVALID_HANDLE;   /* all accepted, none matters */
 }
 
 SQLRETURN SQL_API SQLGetConnectAttr(SQLHDBC h, SQLINTEGER attr, SQLPOINTER val, SQLINTEGER cap, SQLINTEGER *len)
 {
    Dbc *c = (Dbc *)head(h, H_DBC);
-   TR("SQLGetConnectAttr %d", (int)attr);
    if (!c) return SQL_INVALID_HANDLE;
    if (attr == SQL_ATTR_CURRENT_CATALOG) {
       if (len) *len = (SQLINTEGER)strlen(c->dir);
@@ -624,7 +609,6 @@ SQLRETURN SQL_API SQLGetConnectAttr(SQLHDBC h, SQLINTEGER attr, SQLPOINTER val, 
 
 SQLRETURN SQL_API SQLSetStmtAttr(SQLHSTMT h, SQLINTEGER attr, SQLPOINTER val, SQLINTEGER len)
 {
-   TR("SQLSetStmtAttr %d", (int)attr);
    return head(h, H_STMT) ? SQL_SUCCESS : SQL_INVALID_HANDLE;   /* forward-only, read-only anyway */
 }
 
@@ -632,7 +616,6 @@ SQLRETURN SQL_API SQLGetStmtAttr(SQLHSTMT h, SQLINTEGER attr, SQLPOINTER val, SQ
 {
    Stmt *st = (Stmt *)head(h, H_STMT);
    SQLULEN v = 0;
-   TR("SQLGetStmtAttr %d", (int)attr);
    if (!st) return SQL_INVALID_HANDLE;
    switch (attr) {
    case SQL_ATTR_APP_ROW_DESC: case SQL_ATTR_APP_PARAM_DESC: case SQL_ATTR_IMP_ROW_DESC: case SQL_ATTR_IMP_PARAM_DESC:
@@ -658,7 +641,6 @@ SQLRETURN SQL_API SQLDriverConnect(SQLHDBC h, SQLHWND wnd, SQLCHAR *in, SQLSMALL
    size_t n, inl = !in ? 0 : inlen == SQL_NTS ? strlen((char *)in) : (size_t)inlen;
    if (!c) return SQL_INVALID_HANDLE;
    if (!(cs = dupn(in ? (char *)in : "", inl))) return FAIL(c, "HY001", "out of memory");
-   TR("SQLDriverConnect '%s'", cs);
    for (p = cs; *p; ) {   /* key=value;key={value;with;semicolons};... */
       char *key = p, *val, *eq = strchr(p, '='), *e;
       if (!eq) break;
@@ -689,7 +671,6 @@ SQLRETURN SQL_API SQLDriverConnect(SQLHDBC h, SQLHWND wnd, SQLCHAR *in, SQLSMALL
 SQLRETURN SQL_API SQLDisconnect(SQLHDBC h)
 {
    Dbc *c = (Dbc *)head(h, H_DBC);
-   TR("SQLDisconnect");
    if (!c) return SQL_INVALID_HANDLE;
    c->connected = 0;
    return SQL_SUCCESS;
@@ -724,7 +705,6 @@ SQLRETURN SQL_API SQLGetInfo(SQLHDBC h, SQLUSMALLINT type, SQLPOINTER val, SQLSM
    };
    Dbc *c = (Dbc *)head(h, H_DBC);
    SQLUINTEGER v = 0;
-   TR("SQLGetInfo %d", type);
    if (!c) return SQL_INVALID_HANDLE;
    for (size_t i = 0; i < sizeof str / sizeof str[0]; i++)
       if (str[i].id == type) {
@@ -772,7 +752,6 @@ static const SQLUSMALLINT funcs[] = {
 SQLRETURN SQL_API SQLGetFunctions(SQLHDBC h, SQLUSMALLINT id, SQLUSMALLINT *out)
 {
    size_t i, n = sizeof funcs / sizeof funcs[0];
-   TR("SQLGetFunctions %d", id);
    if (!head(h, H_DBC)) return SQL_INVALID_HANDLE;
    if (!out) return SQL_SUCCESS;
    if (id == SQL_API_ODBC3_ALL_FUNCTIONS) {
@@ -793,7 +772,6 @@ static SQLRETURN prepare(SQLHSTMT h, SQLCHAR *sql, SQLINTEGER len)
    if (!st) return SQL_INVALID_HANDLE;
    free(st->sql);
    st->sql = dupn(sql ? (char *)sql : "", !sql ? 0 : len == SQL_NTS ? strlen((char *)sql) : (size_t)len);
-   TR("SQLPrepare '%s'", st->sql ? st->sql : "");
    return st->sql ? execute(st) : FAIL(st, "HY001", "out of memory");   /* checks it and gives the columns */
 }
 
@@ -805,7 +783,6 @@ SQLRETURN SQL_API SQLPrepare(SQLHSTMT h, SQLCHAR *sql, SQLINTEGER len)
 SQLRETURN SQL_API SQLExecute(SQLHSTMT h)
 {
    Stmt *st = (Stmt *)head(h, H_STMT);
-   TR("SQLExecute");
    if (!st) return SQL_INVALID_HANDLE;
    return st->sql ? execute(st) : FAIL(st, "HY010", "no statement prepared");
 }
@@ -813,14 +790,12 @@ SQLRETURN SQL_API SQLExecute(SQLHSTMT h)
 SQLRETURN SQL_API SQLExecDirect(SQLHSTMT h, SQLCHAR *sql, SQLINTEGER len)
 {
    SQLRETURN rc = prepare(h, sql, len);
-   TR("SQLExecDirect -> %d", rc);
    return rc;
 }
 
 SQLRETURN SQL_API SQLNumResultCols(SQLHSTMT h, SQLSMALLINT *n)
 {
    Stmt *st = (Stmt *)head(h, H_STMT);
-   TR("SQLNumResultCols");
    if (!st) return SQL_INVALID_HANDLE;
    if (n) *n = (SQLSMALLINT)st->ncol;
    return SQL_SUCCESS;
@@ -841,7 +816,6 @@ SQLRETURN SQL_API SQLDescribeCol(SQLHSTMT h, SQLUSMALLINT col, SQLCHAR *name, SQ
 {
    Stmt *st = (Stmt *)head(h, H_STMT);
    Col *c;
-   TR("SQLDescribeCol %d", col);
    if (!st) return SQL_INVALID_HANDLE;
    if (col < 1 || col > st->ncol) return FAIL(st, "07009", "invalid column number %d", col);
    c = &st->col[col - 1];
@@ -860,7 +834,6 @@ SQLRETURN SQL_API SQLColAttribute(SQLHSTMT h, SQLUSMALLINT col, SQLUSMALLINT fie
    const char *s = NULL;
    SQLLEN v = 0;
    Col *c;
-   TR("SQLColAttribute %d %d", col, field);
    if (!st) return SQL_INVALID_HANDLE;
    if (field == SQL_DESC_COUNT || field == SQL_COLUMN_COUNT) v = st->ncol;
    else if (col < 1 || col > st->ncol) return FAIL(st, "07009", "invalid column number %d", col);
@@ -946,7 +919,6 @@ SQLRETURN SQL_API SQLGetData(SQLHSTMT h, SQLUSMALLINT col, SQLSMALLINT ctype, SQ
    const char *s = txt;
    int type, isnum, isdate;
    if (!st) return SQL_INVALID_HANDLE;
-   TR("SQLGetData %d ctype %d cap %ld", col, ctype, (long)cap);
    if (!st->open || st->cur < 0 || st->cur >= st->nrow) return FAIL(st, "24000", "no current row");
    if (col < 1 || col > st->ncol) return FAIL(st, "07009", "invalid column number %d", col);
    cell = &st->cell[st->cur * st->ncol + col - 1];
@@ -1019,7 +991,6 @@ SQLRETURN SQL_API SQLGetData(SQLHSTMT h, SQLUSMALLINT col, SQLSMALLINT ctype, SQ
 SQLRETURN SQL_API SQLRowCount(SQLHSTMT h, SQLLEN *n)
 {
    Stmt *st = (Stmt *)head(h, H_STMT);
-   TR("SQLRowCount");
    if (!st) return SQL_INVALID_HANDLE;
    if (n) *n = -1;   /* not known for a SELECT, as the ODBC spec allows */
    return SQL_SUCCESS;
@@ -1028,7 +999,6 @@ SQLRETURN SQL_API SQLRowCount(SQLHSTMT h, SQLLEN *n)
 SQLRETURN SQL_API SQLMoreResults(SQLHSTMT h)
 {
    Stmt *st = (Stmt *)head(h, H_STMT);
-   TR("SQLMoreResults");
    if (!st) return SQL_INVALID_HANDLE;
    close_cursor(st);
    return SQL_NO_DATA;
@@ -1036,7 +1006,6 @@ SQLRETURN SQL_API SQLMoreResults(SQLHSTMT h)
 
 SQLRETURN SQL_API SQLFreeStmt(SQLHSTMT h, SQLUSMALLINT option)
 {
-   TR("SQLFreeStmt %d", option);
    if (option == SQL_DROP) return free_handle(SQL_HANDLE_STMT, h);
    if (!head(h, H_STMT)) return SQL_INVALID_HANDLE;
    if (option == SQL_CLOSE) close_cursor(h);
@@ -1045,7 +1014,6 @@ SQLRETURN SQL_API SQLFreeStmt(SQLHSTMT h, SQLUSMALLINT option)
 
 SQLRETURN SQL_API SQLCloseCursor(SQLHSTMT h)
 {
-   TR("SQLCloseCursor");
    if (!head(h, H_STMT)) return SQL_INVALID_HANDLE;
    close_cursor(h);
    return SQL_SUCCESS;
@@ -1053,13 +1021,11 @@ SQLRETURN SQL_API SQLCloseCursor(SQLHSTMT h)
 
 SQLRETURN SQL_API SQLCancel(SQLHSTMT h)
 {
-   TR("SQLCancel");
    return head(h, H_STMT) ? SQL_SUCCESS : SQL_INVALID_HANDLE;
 }
 
 SQLRETURN SQL_API SQLEndTran(SQLSMALLINT type, SQLHANDLE h, SQLSMALLINT completion)
 {
-   TR("SQLEndTran");
    return head(h, type) ? SQL_SUCCESS : SQL_INVALID_HANDLE;   /* read-only: nothing to commit */
 }
 
@@ -1081,7 +1047,6 @@ static SQLRETURN diag_rec(SQLSMALLINT type, SQLHANDLE h, SQLSMALLINT rec, SQLCHA
 SQLRETURN SQL_API SQLGetDiagRec(SQLSMALLINT type, SQLHANDLE h, SQLSMALLINT rec, SQLCHAR *state,
                                 SQLINTEGER *native, SQLCHAR *msg, SQLSMALLINT cap, SQLSMALLINT *len)
 {
-   TR("SQLGetDiagRec %d %d", type, rec);
    return diag_rec(type, h, rec, state, native, msg, cap, len);
 }
 
@@ -1090,7 +1055,6 @@ SQLRETURN SQL_API SQLGetDiagField(SQLSMALLINT type, SQLHANDLE h, SQLSMALLINT rec
 {
    Head *hd = h;
    const char *s = NULL;
-   TR("SQLGetDiagField %d %d %d", type, rec, field);
    if (!hd || hd->kind != type) return SQL_INVALID_HANDLE;
    if (rec == 0) {   /* header fields */
       if (field == SQL_DIAG_NUMBER) { if (val) *(SQLINTEGER *)val = hd->d.set; }
