@@ -277,6 +277,7 @@ internal static class LIB_DBTools
       }
 
       string d_ActionDesc = "";
+      OdbcConnection lDBTDataConnection = null;
 
       try {
          d_ActionDesc = "Prep data source for connection";
@@ -290,7 +291,7 @@ internal static class LIB_DBTools
 
          d_ActionDesc= "Create DB connection";
          DBGT.ODTimeStart();
-         OdbcConnection lDBTDataConnection = new OdbcConnection(DBTGDS_DataSourceAddressInfo.DataSourceEngineConnector);
+         lDBTDataConnection = new OdbcConnection(DBTGDS_DataSourceAddressInfo.DataSourceEngineConnector);
          lDBTDataConnection.Open();
          DBGT.ODTimeShowDeltaNi("." + d_ActionDesc + "...");
 
@@ -375,13 +376,15 @@ internal static class LIB_DBTools
 
          d_ActionDesc = "Close DB connection";
          DBGT.ODTimeStart();
-         // The connection is only closed on the success path. When an exception is thrown, this
-         // line is skipped.
+         // When an exception is thrown, this line is skipped and the catch below closes the
+         // connection.
          lDBTDataConnection.Close();
          DBGT.ODTimeShowDeltaNi("." + d_ActionDesc + "....");
          
       } catch (Exception e) {
          DBTGDS_ErrorText = "DBTools_GetDataSet() -> " + d_ActionDesc + ": " + e.Message;
+         if (lDBTDataConnection != null)
+            lDBTDataConnection.Close();
          goto ErrorExit;
       }
 
@@ -427,7 +430,7 @@ internal static class LIB_DBTools
          // the error branch.
          case DBToolsDataSourceTechnologyType.DataSrc_FixedTextFile:
             string lDBTSrcData_FileFQP = DBTGRC_DataSourceAddressInfo.DataSourceLocation + "\\" + DBTGRC_DataSourceAddressInfo.DataSourceTable;
-            uint lDBTSrcData_FileSize;
+            long lDBTSrcData_FileSize;
             string lDBTSrcData_FileErrTxt;
             if (LIB_FileTools.GetFileSize(lDBTSrcData_FileFQP, out lDBTSrcData_FileSize, out lDBTSrcData_FileErrTxt) == false) {
                DBTGRC_ErrorText = lDBTSrcData_FileErrTxt;

@@ -82,14 +82,14 @@ internal static class LIB_FileTools
         System.IO.Directory.CreateDirectory(CD_DirectoryFQP);
     }
 
-    public static bool GetFileSize(string GFS_FileFQP, out uint GFS_FileSize, out string GFS_ErrorText)
+    public static bool GetFileSize(string GFS_FileFQP, out long GFS_FileSize, out string GFS_ErrorText)
     {
         try
         {
             // Both constructing the FileInfo and reading Length can throw, so both sit inside the
             // try.
             var FileInformation = new System.IO.FileInfo(GFS_FileFQP);
-            GFS_FileSize = (uint)FileInformation.Length;
+            GFS_FileSize = FileInformation.Length;
             GFS_ErrorText = "";
         }
         catch (Exception e)

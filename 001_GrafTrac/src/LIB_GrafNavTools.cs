@@ -451,22 +451,19 @@ internal static class LIB_GrafNavTools
 					ComponentLabel = "Set GrafNavWin parameters";
 					_GrafNavInfoSet[GNTCGN_NewGrafNavInfoHandle].GrafNavWin.Top = 0;
 					_GrafNavInfoSet[GNTCGN_NewGrafNavInfoHandle].GrafNavWin.Height = _GrafNavInfoSet[GNTCGN_NewGrafNavInfoHandle].GrafNavStrip.Height;
-					// Width must be zero before the position call below, because
-					// SetGrafNavPosition clamps Left against Strip.Width minus Win.Width; with a
-					// leftover width the start position would be clamped. SetGrafNavScope then
-					// resizes around the centre, which for a zero-width window is its Left edge.
-					_GrafNavInfoSet[GNTCGN_NewGrafNavInfoHandle].GrafNavWin.Width = 0; // Needed for the GrafNavTools_SetGrafNavPosition/Scope function calls that follows
+					// Width starts at zero, so SetGrafNavScope below, which resizes around the
+					// centre, grows the window from Left 0 and clamps it to the strip's left edge.
+					_GrafNavInfoSet[GNTCGN_NewGrafNavInfoHandle].GrafNavWin.Width = 0; // Needed for the GrafNavTools_SetGrafNavScope/Position function calls that follows
 					UInt32 StatusBarTransitionPeriodMSec = 0;
-					if (!GrafNavTools_SetGrafNavPosition(GNTCGN_NewGrafNavInfoHandle, GNTCGN_GrafNavWinPositionPcnt, out ErrorText, StatusBarTransitionPeriodMSec))
+					if (!GrafNavTools_SetGrafNavScope(GNTCGN_NewGrafNavInfoHandle, GBTCGN_GrafNavWinScopePcnt, out ErrorText, StatusBarTransitionPeriodMSec))
 					{
 						GNTCGN_ErrorText = ComponentLabel+": "+ErrorText;
 						goto EndOfFunction;
 					}
-					// Scope is applied after position, so the window grows around the chosen Left
-					// and is then clamped into the strip. With a strip 200 wide, position 90% and
-					// scope 30%: Left goes to 180, width to 60, and Left is clamped to 140, which
-					// is 70%.
-					if (!GrafNavTools_SetGrafNavScope(GNTCGN_NewGrafNavInfoHandle, GBTCGN_GrafNavWinScopePcnt, out ErrorText, StatusBarTransitionPeriodMSec))
+					// Position is applied after scope, so the chosen position is the window's Left
+					// edge, clamped into the strip. With a strip 200 wide, scope 30% and position
+					// 90%: width goes to 60, Left to 180, and Left is clamped to 140, which is 70%.
+					if (!GrafNavTools_SetGrafNavPosition(GNTCGN_NewGrafNavInfoHandle, GNTCGN_GrafNavWinPositionPcnt, out ErrorText, StatusBarTransitionPeriodMSec))
 					{
 						GNTCGN_ErrorText = ComponentLabel+": "+ErrorText;
 						goto EndOfFunction;

@@ -1553,7 +1553,15 @@ static class SRC_DataFileTools
                         {
                             TagStatInfoSet[FrameTagNameOffs].TagStatTagCount++;
                             CurrentTempStr = CurrentLineSplSetVers2[3];
-                            CurrentTempAsSingle = Convert.ToSingle(CurrentTempStr, CultureInfo.InvariantCulture);
+                            try
+                            {
+                                CurrentTempAsSingle = Convert.ToSingle(CurrentTempStr, CultureInfo.InvariantCulture);
+                            }
+                            catch (Exception TheException)
+                            {
+                                BPADFS3T_ErrorText = TheException.Message;
+                                goto DoneFile;
+                            }
                             // A second reading of the same tag within a frame is logged and
                             // flagged, and the first value is kept.
                             if (ReadingSet[FrameTagNameOffs] != float.MaxValue)

@@ -99,8 +99,7 @@ internal static class DebugOutput
 
   internal static void WriteBoolIndented(bool ODBi_DebugBool)
   {
-    // Writing an empty string adds no indentation; only WriteIndented pads.
-    Write("");
+    WriteIndented("");
     WriteBool(ODBi_DebugBool);
   }
   
@@ -336,15 +335,13 @@ internal static class DebugOutput
     for (int P=0, Q=ODSSp_StringToShow.Length; P < Q; P++)
     {
       AccumPrintChar = ODSSp_StringToShow.ToCharArray(P,1);
-      // The cast keeps only the low byte of a UTF-16 char, so characters above 255 can print as a
-      // different printable character or hex code.
-      if ((byte)AccumPrintChar[0] >= 32 && (byte)AccumPrintChar[0] <= 126)
+      if (AccumPrintChar[0] >= 32 && AccumPrintChar[0] <= 126)
       {
         PrintStr += AccumPrintChar[0].ToString();
       }
       else
       {
-        PrintStr += "<" + ((byte)AccumPrintChar[0]).ToString("X2") + ">";       //Show unprintable char as hex value base 16
+        PrintStr += "<" + ((int)AccumPrintChar[0]).ToString("X2") + ">";       //Show unprintable char as hex value base 16
       }
     }
 

@@ -39,14 +39,15 @@ using System.Windows.Forms;
                 }
                 else
                 {
-                    // A missing root adds nothing and returns false; an exception caught below is
-                    // only logged and leaves the flag unchanged.
+                    // A missing root adds nothing and returns false, as does an exception caught
+                    // below.
                     _TreeViewTools_LoadTreeViewWithFolderListOK = false;
                 }
             }
             catch (Exception E)
             {
                 DebugOutput.WriteLineIndented("* " + E.Message);
+                _TreeViewTools_LoadTreeViewWithFolderListOK = false;
             }
 
             DebugOutput.ODIndentMinus(2); DebugOutput.WriteLineIndented("LoadTreeViewWithFolderList() END..." + _TreeViewTools_LoadTreeViewWithFolderListCount.ToString() + " folders added"); DebugOutput.WriteLineIndented(""); } return _TreeViewTools_LoadTreeViewWithFolderListOK;

@@ -15,7 +15,7 @@ internal static class LIB_INITools
   [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
   static extern long WritePrivateProfileString(string WPPS_Section, string WPPS_Key, string WPPS_Val, string WPPS_FilePath);
 
-  [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
+  [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
   static extern uint GetPrivateProfileString(string lpAppName, string lpKeyName, string lpDefault, StringBuilder lpReturnedString, uint nSize, string lpFileName);
 
   [DllImport("kernel32")]
@@ -73,10 +73,10 @@ internal static class LIB_INITools
 
     // With an empty default, a missing section or key yields an empty value.
     GetPrivateProfileString(RINIKI_INIFileSEC, RINIKI_INIFileKEY, "", RINIKI_LocalBuf, INI_MAXBUFSIZE, RINIKI_INIFileFQP);
-    RINIKI_Win32ErrorCode = GetLastError();
+    RINIKI_Win32ErrorCode = Marshal.GetLastWin32Error();
     if (RINIKI_Win32ErrorCode != ERROR_SUCCESS)
     {
-      RINIKI_ErrorText = "Unable to read INI file info [Win32 Error Code=" + GetLastError() + "]";
+      RINIKI_ErrorText = "Unable to read INI file info [Win32 Error Code=" + RINIKI_Win32ErrorCode + "]";
     }
     else
     {
@@ -130,7 +130,7 @@ internal static class LIB_INITools
     SetLastError(ERROR_SUCCESS);
 
     WritePrivateProfileString(WINIKI_INIFileSEC, WINIKI_INIFileKEY, WINIKI_INIFileVAL, WINIKI_INIFileFQP);
-    WINIKI_Win32ErrorCode = GetLastError();
+    WINIKI_Win32ErrorCode = Marshal.GetLastWin32Error();
     if (WINIKI_Win32ErrorCode != ERROR_SUCCESS)
     {
       WINIKI_ErrorText = "Unable to write INI file info [Win32 Error Code=" + WINIKI_Win32ErrorCode + "]";

@@ -233,8 +233,8 @@ static class SRC_ColorPalatteTools
 
         // The bound keeps the 10-byte record (7 marker bytes plus 3 colour bytes) inside the
         // buffer, so neither IsByteSeqMatch nor the colour reads index past the end. For a 20-byte
-        // file, offsets 0 to 9 are tested.
-        while ((LCS_LoopIndex + LCS_TargetColorInfoHeaderByteSequenceLength + LCS_TargetColorInfoSetByteLength) < LCS_ColorPaletteFileByteArrayNumberOfBytes)
+        // file, offsets 0 to 10 are tested.
+        while ((LCS_LoopIndex + LCS_TargetColorInfoHeaderByteSequenceLength + LCS_TargetColorInfoSetByteLength) <= LCS_ColorPaletteFileByteArrayNumberOfBytes)
         {
             // After a hit the index jumps over the full 10-byte record, so marker-like bytes
             // inside a colour are not matched again. Without a hit it slides forward by one byte.

@@ -169,6 +169,9 @@ class SRC_PrintTools
                     RGV_PRINTTITLETitleStringFormatStyle.LineAlignment = StringAlignment.Center;
 
                     RGV_GraphViewTargetGDI.DrawString(_PrintTools_Title, RGV_PRINTTITLETitleTxtFont, RGV_PRINTTITLETitleTxtBrush, RGV_PRINTTITLETitleRectangleF, RGV_PRINTTITLETitleStringFormatStyle);
+                    RGV_PRINTTITLETitleStringFormatStyle.Dispose();
+                    RGV_PRINTTITLETitleTxtBrush.Dispose();
+                    RGV_PRINTTITLETitleTxtFont.Dispose();
                 }
 
                 if (_PrintTools_ShowLogo)

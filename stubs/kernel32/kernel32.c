@@ -2,6 +2,8 @@
  * DllImport("kernel32.dll"/"kernel32") by the project's LIB_INITools and LIB_INIFileTools.
  * Only the four functions they call are provided: WritePrivateProfileStringW,
  * GetPrivateProfileStringW, GetLastError and SetLastError (one last-error value per thread).
+ * The two profile calls also leave the last error in errno, where Mono's SetLastError = true
+ * marshalling reads it for Marshal.GetLastWin32Error.
  * Strings arrive as UTF-16LE (16-bit units, not wchar_t). A file that starts with the byte-order
  * mark FF FE is read and written as UTF-16LE (BOM kept); any other file, and a new one, as 8-bit
  * UTF-8 text. Lines are written with CRLF; LF alone is accepted when reading. A '\' in a path
@@ -207,7 +209,7 @@ static void ini_find(const ini_t *ini, const char *sec, const char *key, long *h
 
 long WritePrivateProfileStringW(const uint16_t *section, const uint16_t *key, const uint16_t *value, const uint16_t *file)
 {
-  if (!section || !file) { last_error = ERROR_INVALID_PARAMETER; return 0; }
+  if (!section || !file) { errno = last_error = ERROR_INVALID_PARAMETER; return 0; }
   ini_t ini;
   buf_t sec = {0}, name = {0}, kv = {0}, out = {0}, bytes = {0};
   int err = 0;
@@ -245,8 +247,9 @@ long WritePrivateProfileStringW(const uint16_t *section, const uint16_t *key, co
 done:
   ini_free(&ini);
   free(sec.p); free(name.p); free(kv.p); free(out.p); free(bytes.p);
-  if (err) { last_error = err; return 0; }
-  return 1;
+  if (err) last_error = err;
+  errno = last_error;
+  return !err;
 }
 
 uint32_t GetPrivateProfileStringW(const uint16_t *section, const uint16_t *key, const uint16_t *def,
@@ -285,5 +288,6 @@ uint32_t GetPrivateProfileStringW(const uint16_t *section, const uint16_t *key, 
     ret[copied] = 0;
   }
   free(sec.p); free(k16.p); free(val.p);
+  errno = last_error;
   return copied;
 }

@@ -156,6 +156,13 @@ public class GrafContextToolsTests : IDisposable
         Ok(GrafTrac_GetGrafContextGrafNavViewInfo(Handle, out double Position, out double Scope, out ErrorText), ErrorText);
         Assert.Equal(10, Position, 0);
         Assert.Equal((int)Math.Floor(Position), Xs(View(Handle).GraphPane.CurveList[0]).First());
+
+        // A navigator created at 50% with a 20% window has the window's left edge at 50%.
+        Ok(GrafTrac_CreateGrafContext(TestForm, new Rectangle(0, 0, 880, 640), 4, Color.White, 20, 4, 128, Color.Blue, 50, 20,
+            out int Created, out ErrorText), ErrorText);
+        Handles.Add(Created);
+        Ok(GrafTrac_GetGrafContextGrafNavViewInfo(Created, out Position, out Scope, out ErrorText), ErrorText);
+        Assert.Equal((50.0, 20.0), (Math.Round(Position), Math.Round(Scope)));
     }
 
     [Fact]

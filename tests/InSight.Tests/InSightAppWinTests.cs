@@ -73,6 +73,7 @@ public class InSightAppWinTests : IDisposable
             string LanguageFolder = TestGlobals.NewTempFolder();
             File.WriteAllText(Path.Combine(LanguageFolder, "Test.lng"),
                 "\"Attribute:Name\" : \"" + TestLanguage + "\"\r\n" +
+                "\"Print\" : \"Testish draft\",\r\n" + // a key listed twice: the later entry holds
                 "\"Print\" : \"Testish print\",\r\n" +
                 "\"Xenotest Data\" : \"Testish Xenotest data\",\r\n" +
                 "\"CHT\" : \"Testish CHT\"\r\n", Encoding.UTF8);
@@ -210,11 +211,11 @@ public class InSightAppWinTests : IDisposable
         string PalatteFQP = Path.Combine(_InSight_Globals.InSight_AppPath, PalatteFileName);
         using (BinaryWriter Writer = new BinaryWriter(File.Create(PalatteFQP)))
         {
+            // The last record ends the file.
             foreach (Color PalatteColor in PalatteColors)
             {
                 Writer.Write(new byte[] { 0x00, 0x05, 0x05, 0, 0, 0, 0, PalatteColor.B, PalatteColor.G, PalatteColor.R });
             }
-            Writer.Write(new byte[] { 0, 0 });
         }
         try
         {

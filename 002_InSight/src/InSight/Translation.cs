@@ -109,7 +109,7 @@ namespace InSight
 
 			// loop through and look for key value pairs
 			for (int index = 0; index+1 < CompletedMatches.Count; index+=2)
-				Language.Add(CompletedMatches[index].Groups["key"].Value,CompletedMatches[index+1].Groups["key"].Value) ;
+				Language[CompletedMatches[index].Groups["key"].Value] = CompletedMatches[index+1].Groups["key"].Value ;
 
 			string LanguageName;
 
