@@ -19,9 +19,6 @@ internal static class LIB_INITools
   static extern uint GetPrivateProfileString(string lpAppName, string lpKeyName, string lpDefault, StringBuilder lpReturnedString, uint nSize, string lpFileName);
 
   [DllImport("kernel32")]
-  static extern int GetLastError();
-
-  [DllImport("kernel32")]
   static extern void SetLastError(int SLE_ErrorCode);
 
   public static string ReadINIKeyInfo(string Section, string Key)

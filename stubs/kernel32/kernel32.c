@@ -1,9 +1,9 @@
 /* kernel32.c - stand-in for the Windows kernel32 profile (INI) functions on Linux, loaded through
  * DllImport("kernel32.dll"/"kernel32") by the project's LIB_INITools and LIB_INIFileTools.
- * Only the four functions they call are provided: WritePrivateProfileStringW,
- * GetPrivateProfileStringW, GetLastError and SetLastError (one last-error value per thread).
- * The two profile calls also leave the last error in errno, where Mono's SetLastError = true
- * marshalling reads it for Marshal.GetLastWin32Error.
+ * Only the three functions they call are provided: WritePrivateProfileStringW,
+ * GetPrivateProfileStringW and SetLastError (one last-error value per thread). The two profile
+ * calls leave the last error in errno, where Mono's SetLastError = true marshalling reads it for
+ * Marshal.GetLastWin32Error.
  * Strings arrive as UTF-16LE (16-bit units, not wchar_t). A file that starts with the byte-order
  * mark FF FE is read and written as UTF-16LE (BOM kept); any other file, and a new one, as 8-bit
  * UTF-8 text. Lines are written with CRLF; LF alone is accepted when reading. A '\' in a path
@@ -24,7 +24,6 @@
 
 static __thread int last_error;
 
-int GetLastError(void) { return last_error; }
 void SetLastError(int code) { last_error = code; }
 
 /* Growable byte buffer, always 0-terminated; bad is set when memory ran out. */
