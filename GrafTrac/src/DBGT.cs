@@ -373,10 +373,10 @@ internal static class DBGT
 
       for 
       (
-        int a = 0, b = ODBAHi_BytesPerLine - ODBAHi_BufIndex; 
-        a < 
-        b; 
-        a++
+        int ODBAHi_PadCell = 0, ODBAHi_PadCellCount = ODBAHi_BytesPerLine - ODBAHi_BufIndex; 
+        ODBAHi_PadCell < 
+        ODBAHi_PadCellCount; 
+        ODBAHi_PadCell++
       )
       {
         ODS("   ");

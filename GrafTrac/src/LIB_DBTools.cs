@@ -352,9 +352,6 @@ internal static class LIB_DBTools
             // count is the ceiling of pre-count / F. Example: 2500 rows with F = 2 gives 1250
             // rows, which can exceed the requested target.
             while (lDBTSQLBaseCtr < lDBTSQLBaseCnt) {
-               int Discarded;
-               Math.DivRem(lDBTSQLBaseCtr, lDBTSQLBaseSkipFactor, out Discarded);
-
                lNthSkippedRecordsDataSet.Tables[0].ImportRow(DBTGDS_SQLQueryDataSet.Tables[0].Rows[lDBTSQLBaseCtr]);
 
                lDBTSQLBaseCtr += lDBTSQLBaseSkipFactor;
@@ -442,7 +439,7 @@ internal static class LIB_DBTools
             // 50) / 100 = 102. A record size of 0 throws DivideByZeroException, and -1 (the
             // default left by DBTools_InitDataSourceAddressInfo) gives a negative result before
             // the uint cast.
-            DBTGRC_DataSourceRecCount = (uint)Math.Round((double)(((long)lDBTSrcData_FileSize - DBTGRC_DataSourceAddressInfo.DataSourcePlatformInfo2) / DBTGRC_DataSourceAddressInfo.DataSourcePlatformInfo1));
+            DBTGRC_DataSourceRecCount = (uint)Math.Round((double)((lDBTSrcData_FileSize - DBTGRC_DataSourceAddressInfo.DataSourcePlatformInfo2) / DBTGRC_DataSourceAddressInfo.DataSourcePlatformInfo1));
             break;
 
          default:

@@ -79,7 +79,7 @@ internal static class LIB_GrafContextTools
 		DBGT.ODSNiOpt(TE_FunctionName+" END", (TE_ErrorText == ""), "", "..."+TE_ErrorText);
 		DBGT.ODSN("");
 
-		return ((Boolean)(TE_ErrorText == ""));
+		return (TE_ErrorText == "");
 	}
 
 	/// <summary>
@@ -202,7 +202,7 @@ internal static class LIB_GrafContextTools
 			FDSR_Records = RecordSet.Tables[0];
 		}
 
-		return ((Boolean)(FDSR_ErrorText == ""));
+		return (FDSR_ErrorText == "");
 	}
 
 	/// <summary>
@@ -294,7 +294,7 @@ internal static class LIB_GrafContextTools
 		}
 
 		EndOfFunction:
-		return ((Boolean)(DGC_ErrorText == ""));
+		return (DGC_ErrorText == "");
 	}
 
 	/// <summary>

@@ -259,12 +259,12 @@ internal static class LIB_GrafNavTools
 		}	
 	}
 
-	public static void GrafNavTools_CallGrafNavWin_DoMouseDown(Int32 GNTCGNWDMD_GrafNavInfoHandle, Int32 GNTCGNWDMD_GrafNavWinStartXPos)
+	public static void GrafNavTools_CallGrafNavWin_DoMouseDown(Int32 GNTCGNWDMD_GrafNavInfoHandle, Int32 GNTCGNWDMD_StripClickXPos)
 	{
 		if (IsGrafNavHandleValid(GNTCGNWDMD_GrafNavInfoHandle, false))
 		{
 			// Compute the corrensponding target position percentage...
-			Double NewGrafNavWinPositionPcnt = (Convert.ToDouble(GNTCGNWDMD_GrafNavWinStartXPos) / _GrafNavInfoSet[GNTCGNWDMD_GrafNavInfoHandle].GrafNavStrip.Width) * 100.0;
+			Double NewGrafNavWinPositionPcnt = (Convert.ToDouble(GNTCGNWDMD_StripClickXPos) / _GrafNavInfoSet[GNTCGNWDMD_GrafNavInfoHandle].GrafNavStrip.Width) * 100.0;
 			String ErrorText;
 			if (GrafNavTools_SetGrafNavPosition(GNTCGNWDMD_GrafNavInfoHandle, NewGrafNavWinPositionPcnt, out ErrorText))
 			{
@@ -336,7 +336,7 @@ internal static class LIB_GrafNavTools
 		Byte GNTCGN_GrafNavWinTransparancy,
 		Color GNTCGN_GrafNavWinTint,
 		Double GNTCGN_GrafNavWinPositionPcnt,
-		Double GBTCGN_GrafNavWinScopePcnt,
+		Double GNTCGN_GrafNavWinScopePcnt,
 		Boolean GNTCGN_EnableEventHandling,
 		out Int32 GNTCGN_NewGrafNavInfoHandle, out String GNTCGN_ErrorText
 	)
@@ -352,7 +352,7 @@ internal static class LIB_GrafNavTools
 	*	"window" has been moved to a new position (on mouse up or strip click).
 	* GNTCGN_GrafNavWinTransparancy - alpha value of the GrafNavWin background
 	* GNTCGN_GrafNavWinTint - color of the GrafNavWin background
-	* GBTCGN_GrafNavWinScopePcnt - initial width of the GrafNavWin
+	* GNTCGN_GrafNavWinScopePcnt - initial width of the GrafNavWin
 	* GNTCGN_GrafNavWinPositionPcnt - initial position of GrafNavWin (left window
 	*	edge position in percentage of GrafNavStrip width)
 	* GNTCGN_EnableEventHandling - enables or disables the default mouse event
@@ -454,8 +454,8 @@ internal static class LIB_GrafNavTools
 					// Width starts at zero, so SetGrafNavScope below, which resizes around the
 					// centre, grows the window from Left 0 and clamps it to the strip's left edge.
 					_GrafNavInfoSet[GNTCGN_NewGrafNavInfoHandle].GrafNavWin.Width = 0; // Needed for the GrafNavTools_SetGrafNavScope/Position function calls that follows
-					UInt32 StatusBarTransitionPeriodMSec = 0;
-					if (!GrafNavTools_SetGrafNavScope(GNTCGN_NewGrafNavInfoHandle, GBTCGN_GrafNavWinScopePcnt, out ErrorText, StatusBarTransitionPeriodMSec))
+					UInt32 UnusedPositionPcnt = 0;
+					if (!GrafNavTools_SetGrafNavScope(GNTCGN_NewGrafNavInfoHandle, GNTCGN_GrafNavWinScopePcnt, out ErrorText, UnusedPositionPcnt))
 					{
 						GNTCGN_ErrorText = ComponentLabel+": "+ErrorText;
 						goto EndOfFunction;
@@ -463,14 +463,14 @@ internal static class LIB_GrafNavTools
 					// Position is applied after scope, so the chosen position is the window's Left
 					// edge, clamped into the strip. With a strip 200 wide, scope 30% and position
 					// 90%: width goes to 60, Left to 180, and Left is clamped to 140, which is 70%.
-					if (!GrafNavTools_SetGrafNavPosition(GNTCGN_NewGrafNavInfoHandle, GNTCGN_GrafNavWinPositionPcnt, out ErrorText, StatusBarTransitionPeriodMSec))
+					if (!GrafNavTools_SetGrafNavPosition(GNTCGN_NewGrafNavInfoHandle, GNTCGN_GrafNavWinPositionPcnt, out ErrorText, UnusedPositionPcnt))
 					{
 						GNTCGN_ErrorText = ComponentLabel+": "+ErrorText;
 						goto EndOfFunction;
 					}
 					// The alpha byte is the transparency parameter. A value of 0 makes the window
 					// fully see-through.
-					_GrafNavInfoSet[GNTCGN_NewGrafNavInfoHandle].GrafNavWin.BackColor = System.Drawing.Color.FromArgb((Int32)GNTCGN_GrafNavWinTransparancy, GNTCGN_GrafNavWinTint);
+					_GrafNavInfoSet[GNTCGN_NewGrafNavInfoHandle].GrafNavWin.BackColor = System.Drawing.Color.FromArgb(GNTCGN_GrafNavWinTransparancy, GNTCGN_GrafNavWinTint);
 					_GrafNavInfoSet[GNTCGN_NewGrafNavInfoHandle].GrafNavWin.BringToFront();
 				}
 				catch (Exception ex)
@@ -530,8 +530,7 @@ internal static class LIB_GrafNavTools
 
 	/// <summary>
 	/// The last parameter is a by-value input that is overwritten and never returned; callers get
-	/// the resulting position only through GetGrafNavViewInfo. CreateGrafNav passes a transition
-	/// period into it.
+	/// the resulting position only through GetGrafNavViewInfo.
 	/// </summary>
 	public static Boolean GrafNavTools_SetGrafNavPosition(Int32 GNTSGNP_GrafNavHandle, Double GNTSGNP_TargetPositionPercentage, out String GNTSGNP_ErrorText, Double GNTSGNP_ActualPositionPercentage = 0.0)
 	/******************************************************************************
@@ -558,7 +557,7 @@ internal static class LIB_GrafNavTools
 		{
 			Double PositionFraction = (GNTSGNP_TargetPositionPercentage/100.0);
 			DBGT.ODSNi(".GrafNavStrip.WIDTH = "+_GrafNavInfoSet[GNTSGNP_GrafNavHandle].GrafNavStrip.Width.ToString());
-			Int32 TargetEdgePosition = (Int32)Math.Round((Double)_GrafNavInfoSet[GNTSGNP_GrafNavHandle].GrafNavStrip.Width * PositionFraction);
+			Int32 TargetEdgePosition = (Int32)Math.Round(_GrafNavInfoSet[GNTSGNP_GrafNavHandle].GrafNavStrip.Width * PositionFraction);
 			DBGT.ODSNi(".Target GrafNavWin.LEFT = "+TargetEdgePosition.ToString());
 			Int32 ActualEdgePosition;
 			// The test uses >=, so a window that would end exactly at the strip's right edge takes
@@ -590,7 +589,7 @@ internal static class LIB_GrafNavTools
 		DBGT.ODSNiOpt("GrafNavTools_SetGrafNavPosition() END", (GNTSGNP_ErrorText == ""), "", "..."+GNTSGNP_ErrorText);
 		DBGT.ODSN("");
 
-		return ((Boolean)(GNTSGNP_ErrorText == ""));
+		return (GNTSGNP_ErrorText == "");
 	}
 
 	public static Boolean GrafNavTools_SetGrafNavScope(Int32 GNTSGNS_GrafNavHandle, Double GNTSGNS_TargetScopePercentage, out String GNTSGNS_ErrorText, Double GNTSGNS_NewPositionPercentage = 0.0)
@@ -626,7 +625,7 @@ internal static class LIB_GrafNavTools
 				Double ScopeFraction = (GNTSGNS_TargetScopePercentage/100.0);
 				// The window is never narrower than one pixel. On a strip 200 wide, a scope of
 				// 0.1% rounds to 0 and becomes 1.
-				Int32 TargetScopeWidth = Math.Max(1, (Int32)Math.Round((Double)_GrafNavInfoSet[GNTSGNS_GrafNavHandle].GrafNavStrip.Width * ScopeFraction));
+				Int32 TargetScopeWidth = Math.Max(1, (Int32)Math.Round(_GrafNavInfoSet[GNTSGNS_GrafNavHandle].GrafNavStrip.Width * ScopeFraction));
 				DBGT.ODSNi(".Target GrafNavWin.WIDTH = "+TargetScopeWidth.ToString());
 				Int32 ActualScopeWidth;
 				if (TargetScopeWidth > _GrafNavInfoSet[GNTSGNS_GrafNavHandle].GrafNavStrip.Width)
@@ -671,7 +670,7 @@ internal static class LIB_GrafNavTools
 		DBGT.ODSNiOpt("GrafNavTools_SetGrafNavScope() END", (GNTSGNS_ErrorText == ""), "", "..."+GNTSGNS_ErrorText);
 		DBGT.ODSN("");
 
-		return ((Boolean)(GNTSGNS_ErrorText == ""));
+		return (GNTSGNS_ErrorText == "");
 	}
 
 	public static Boolean GrafNavTools_OffsetGrafNavScope(Int32 GNTOGNS_GrafNavHandle, Double GNTOGNS_ScopeOffsetPercentage, out String GNTOGNS_ErrorText, Double GNTOGNS_NewPositionPercentage = 0.0)
@@ -689,18 +688,17 @@ internal static class LIB_GrafNavTools
 		}
 		else
 		{
-			// This variable holds a percentage, not a fraction: a current scope of 60 plus an
-			// offset of -20 gives 40. Any error text from SetGrafNavScope is replaced by the
-			// generic message.
-			Double ScopeFraction = (_GrafNavInfoSet[GNTOGNS_GrafNavHandle].GrafNavViewInfo.CurrGrafNavViewScopePcnt + GNTOGNS_ScopeOffsetPercentage);
-			if ((ScopeFraction < 0.0) || (ScopeFraction > 100.0))
+			// A current scope of 60 plus an offset of -20 gives 40. Any error text from
+			// SetGrafNavScope is replaced by the generic message.
+			Double NewScopePcnt = (_GrafNavInfoSet[GNTOGNS_GrafNavHandle].GrafNavViewInfo.CurrGrafNavViewScopePcnt + GNTOGNS_ScopeOffsetPercentage);
+			if ((NewScopePcnt < 0.0) || (NewScopePcnt > 100.0))
 			{
 				GNTOGNS_ErrorText = "Invalid scope offset percentage";
 			}
 			else
 			{
 				String ErrorDescription;
-				if (!GrafNavTools_SetGrafNavScope(GNTOGNS_GrafNavHandle, ScopeFraction, out ErrorDescription, GNTOGNS_NewPositionPercentage))
+				if (!GrafNavTools_SetGrafNavScope(GNTOGNS_GrafNavHandle, NewScopePcnt, out ErrorDescription, GNTOGNS_NewPositionPercentage))
 				{
 					GNTOGNS_ErrorText = "Invalid scope offset percentage";
 				}
@@ -711,7 +709,7 @@ internal static class LIB_GrafNavTools
 			}
 		}
 
-		return ((Boolean)(GNTOGNS_ErrorText == ""));
+		return (GNTOGNS_ErrorText == "");
 	}
 
 	public static Boolean GrafNavTools_DisposeGrafNav(Int32 GNTDGN_GrafNavHandle, out String GNTDGN_ErrorText)
@@ -732,11 +730,9 @@ internal static class LIB_GrafNavTools
 		}
 		else
 		{
-			// These names are swapped. The first flag tests GrafNavWin and the second tests
-			// GrafNavStrip.
-			Boolean GNTDGN_GrafNavSlotContainsValidData = !(_GrafNavInfoSet[GNTDGN_GrafNavHandle].GrafNavWin == null);
-			Boolean GNTDGN_GrafNavWinSlotContainsValidData = !(_GrafNavInfoSet[GNTDGN_GrafNavHandle].GrafNavStrip == null);
-			if (GNTDGN_GrafNavSlotContainsValidData)
+			Boolean GNTDGN_GrafNavWinAssigned = !(_GrafNavInfoSet[GNTDGN_GrafNavHandle].GrafNavWin == null);
+			Boolean GNTDGN_GrafNavStripAssigned = !(_GrafNavInfoSet[GNTDGN_GrafNavHandle].GrafNavStrip == null);
+			if (GNTDGN_GrafNavWinAssigned)
 			{
 				DBGT.ODSi(".GrafNavWin: Disconnect event handlers, release control refs, and dispose object...");
 				try
@@ -744,7 +740,7 @@ internal static class LIB_GrafNavTools
 					_GrafNavInfoSet[GNTDGN_GrafNavHandle].GrafNavWin.MouseDown -= EVENTHANDLER_GrafNavWin_MouseDown;
 					_GrafNavInfoSet[GNTDGN_GrafNavHandle].GrafNavWin.MouseUp -= EVENTHANDLER_GrafNavWin_MouseUp;
 					_GrafNavInfoSet[GNTDGN_GrafNavHandle].GrafNavWin.MouseMove -= EVENTHANDLER_GrafNavWin_MouseMove;
-					if (GNTDGN_GrafNavWinSlotContainsValidData)
+					if (GNTDGN_GrafNavStripAssigned)
 					{
 						// The window is detached from the strip before it is disposed, and the
 						// strip is disposed after the window.
@@ -758,7 +754,7 @@ internal static class LIB_GrafNavTools
 					DBGT.ODSN(ex.Message);
 				}
 			}
-			if (GNTDGN_GrafNavWinSlotContainsValidData)
+			if (GNTDGN_GrafNavStripAssigned)
 			{
 				DBGT.ODSi(".GrafNavStrip: Dispose object...");
 				try
@@ -782,7 +778,7 @@ internal static class LIB_GrafNavTools
 		DBGT.ODSNiOpt("GrafNavTools_DisposeGrafNav() END", (GNTDGN_ErrorText == ""), "", "..."+GNTDGN_ErrorText);
 		DBGT.ODSN("");
 
-		return ((Boolean)(GNTDGN_ErrorText == ""));
+		return (GNTDGN_ErrorText == "");
 	}
 
 	public static Boolean GrafNavTools_IsGrafNavHandleValid(Int32 GNTIGNHV_GrafNavHandle)
@@ -819,7 +815,7 @@ internal static class LIB_GrafNavTools
 			GNTGGNSR_ErrorText = "";
 		}
 
-		return ((Boolean)(GNTGGNSR_ErrorText == ""));
+		return (GNTGGNSR_ErrorText == "");
 	}
 
 	public static Boolean GrafNavTools_GetGrafNavViewInfo(Int32 GNTGGNVI_GrafNavHandle, out Double GNTGGNVI_GrafNavPositionPercentage, out Double GNTGGNVI_GrafNavScopePercentage, out String GNTGGNVI_ErrorText)
@@ -844,7 +840,7 @@ internal static class LIB_GrafNavTools
 			GNTGGNVI_ErrorText = "";
 		}
 
-		return ((Boolean)(GNTGGNVI_ErrorText == ""));
+		return (GNTGGNVI_ErrorText == "");
 	}
 
 	public static Boolean GrafNavTools_SetGrafNavScopeLimits(Int32 GNTSGNSL_GrafNavHandle, Double GNTSGNSL_GrafNavScopePcntMin, Double GNTSGNSL_GrafNavScopePcntMax, out String GNTSGNSL_ErrorText)
@@ -879,7 +875,7 @@ internal static class LIB_GrafNavTools
 			}
 		}
 
-		return ((Boolean)(GNTSGNSL_ErrorText == ""));
+		return (GNTSGNSL_ErrorText == "");
 	}
 
 	public static Boolean GrafNavTools_GetGrafNavStripImage(Int32 GNTGGNSI_GrafNavHandle, out Image GNTGGNSI_GrafNavStripImage, out String GNTGGNSI_ErrorText)
@@ -913,7 +909,7 @@ internal static class LIB_GrafNavTools
 		}
 
 		EndOfFunction:
-		return ((Boolean)(GNTGGNSI_ErrorText == ""));
+		return (GNTGGNSI_ErrorText == "");
 	}
 
 	public static Boolean GrafNavTools_GetGrafNavScopeLimits(Int32 GNTGGNSL_GrafNavHandle, out Double GNTGGNSL_GrafNavScopePcntMin, out Double GNTGGNSL_GrafNavScopePcntMax, out String GNTGGNSL_ErrorText)
@@ -938,7 +934,7 @@ internal static class LIB_GrafNavTools
 			GNTGGNSL_ErrorText = "";
 		}
 
-		return ((Boolean)(GNTGGNSL_ErrorText == ""));
+		return (GNTGGNSL_ErrorText == "");
 	}
 	#endregion
 

@@ -473,11 +473,11 @@ namespace GrafTrac
             GraphYAxisIDType GTPDSFG_DataSourceYAxisID,
             bool GTPDSFG_DashedLine,
             out GraphFieldGroupInfoType GTPDSFG_DataSourceFieldGroup,
-            out string GRPDSFG_ErrorText)
+            out string GTPDSFG_ErrorText)
         {
             // The error text is set first so the out parameter is assigned before any later step.
             // It is then cleared only after every member is filled.
-            GRPDSFG_ErrorText = "<Undefined>";
+            GTPDSFG_ErrorText = "<Undefined>";
 
             // This builds a field group in memory only. It touches no context, so it is usually
             // followed by GrafTrac_AddDataSourceFieldGroupToGrafTracContext.
@@ -485,7 +485,7 @@ namespace GrafTrac
 
             // NOTE: PARSE DELIMITED STRING INTO THE MEMBER ARRAY
             // GROUPFIELDNAMESET, SO NUMBER IS DEFINED BY INPUT
-            int FieldCount = 0;
+            int FieldIndex = 0;
             // The field list is split on "|", so "T1|T2|T3" gives three names. The number of names
             // fixes the size of the colour array that follows.
             var ParsedFieldListCount =
@@ -498,9 +498,9 @@ namespace GrafTrac
 
             // Every field in the group gets the single input colour. Per-field colours need the
             // struct to be edited after this call.
-            for (; FieldCount < ParsedFieldListCount; FieldCount++)
+            for (; FieldIndex < ParsedFieldListCount; FieldIndex++)
             {
-                GTPDSFG_DataSourceFieldGroup.GroupFieldColorSet[FieldCount] =
+                GTPDSFG_DataSourceFieldGroup.GroupFieldColorSet[FieldIndex] =
                     GTPDSFG_DataSourceFieldColor;
             }
 
@@ -530,11 +530,11 @@ namespace GrafTrac
             GTPDSFG_DataSourceFieldGroup.GroupMrkrColor =
                 GTPDSFG_DataSourceFieldColor;
 
-            GRPDSFG_ErrorText = "";
+            GTPDSFG_ErrorText = "";
 
             // Once this line is reached, this always returns true. A failure inside ParseString
             // would appear as an exception, not as false.
-            return (GRPDSFG_ErrorText == "");
+            return (GTPDSFG_ErrorText == "");
         }
 
         // ****************************************************************************
@@ -657,17 +657,16 @@ namespace GrafTrac
         public static bool GrafTrac_GetGrafContextImage(
             int GTGGCI_GrafContextHandle,
             // *** WHICH GRAFCONTEXT IMAGE WANTED ***
-            ImageType GTGGCI_IsGrafView,
+            ImageType GTGGCI_ImageType,
             // *** TARGET IMAGE ***
             out System.Drawing.Image GTGGCI_TargetImage,
             //              *** CONNECTDATASOURCE ERROR STRING OBJECT ***
             out string GTGGCI_ErrorText)
         // NOTE: ErrorText IS EMPTY IF NO ERROR TO REPORT.
         {
-            // The parameter is named IsGrafView but takes an ImageType, and the image comes back
-            // through the out parameter.
+            // The image comes back through the out parameter.
             return (LIB_GrafContextTools.GrafContextTools_GetGrafContextImage(GTGGCI_GrafContextHandle,
-                    GTGGCI_IsGrafView, out GTGGCI_TargetImage,
+                    GTGGCI_ImageType, out GTGGCI_TargetImage,
                     // NOTE: EMPTY IF NO ERROR TO REPORT.
                     out GTGGCI_ErrorText));
         } // END OF PUBLIC ENTRY POINT
