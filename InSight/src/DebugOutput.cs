@@ -212,10 +212,10 @@ internal static class DebugOutput
 
       ++I;
 
-      int Q, R;
+      int R;
       // A line ends after every ODBAHi_BytesPerLine bytes; a zero value throws
       // DivideByZeroException.
-      Q = Math.DivRem(I, ODBAHi_BytesPerLine, out R);
+      Math.DivRem(I, ODBAHi_BytesPerLine, out R);
       if (R == 0)
       {
         Write(" ");
@@ -234,8 +234,8 @@ internal static class DebugOutput
     // padding a whole line.
     if (LastLineComplete == false)
     {
-      int Q, R;
-      Q = Math.DivRem(ODBAHi_ByteArrayLen, ODBAHi_BytesPerLine, out R);
+      int R;
+      Math.DivRem(ODBAHi_ByteArrayLen, ODBAHi_BytesPerLine, out R);
       // Pads the short last line with three spaces per missing byte so its text column lines up,
       // e.g. 10 bytes at 8 per line pads 6 slots.
       for (int J = 0, JLimit = ODBAHi_BytesPerLine - R; J < JLimit; ++J)
@@ -329,19 +329,19 @@ internal static class DebugOutput
   internal static void ODSSpecial(string ODSSp_StringToShow)
   {
     string PrintStr;
-    char[] AccumPrintChar;
+    char[] CurrentCharArr;
 
     PrintStr = "";
     for (int P=0, Q=ODSSp_StringToShow.Length; P < Q; P++)
     {
-      AccumPrintChar = ODSSp_StringToShow.ToCharArray(P,1);
-      if (AccumPrintChar[0] >= 32 && AccumPrintChar[0] <= 126)
+      CurrentCharArr = ODSSp_StringToShow.ToCharArray(P,1);
+      if (CurrentCharArr[0] >= 32 && CurrentCharArr[0] <= 126)
       {
-        PrintStr += AccumPrintChar[0].ToString();
+        PrintStr += CurrentCharArr[0].ToString();
       }
       else
       {
-        PrintStr += "<" + ((int)AccumPrintChar[0]).ToString("X2") + ">";       //Show unprintable char as hex value base 16
+        PrintStr += "<" + ((int)CurrentCharArr[0]).ToString("X2") + ">";       //Show unprintable char as hex value base 16
       }
     }
 

@@ -30,12 +30,12 @@ using System.Windows.Forms;
                 {
                     // The root node shows the full path as given, while child nodes show only the
                     // folder name.
-                    TreeNode R = new TreeNode(LTVWFL_FolderListRootFQP, 0, 1);
-                    R.Tag = Dir;
+                    TreeNode RootNode = new TreeNode(LTVWFL_FolderListRootFQP, 0, 1);
+                    RootNode.Tag = Dir;
                     // Children are attached before the root is added to the control, so the
                     // control receives the whole tree in one step.
-                    LoadTreeNodeWithFolderSet(Dir.GetDirectories(), R);
-                    LTVWFL_TargetTreeView.Nodes.Add(R);
+                    LoadTreeNodeWithFolderSet(Dir.GetDirectories(), RootNode);
+                    LTVWFL_TargetTreeView.Nodes.Add(RootNode);
                 }
                 else
                 {
@@ -166,7 +166,7 @@ FileFilterSpec = LLCWFN_FileNamePrefixFilter + "*." + FileExtensionFilter;
             {
 FileNameSet = Directory.GetFiles(LLCWFN_FileNameSourceFQD, FileFilterSpec);
 
-Int32 Ir = 0;
+Int32 FileNameIndex = 0;
 Int32 FileNameCount = FileNameSet.Length;
 
 // Clearing happens only after GetFiles succeeds, so a bad folder leaves the old list in place.
@@ -179,22 +179,22 @@ if (HasListBox)
 LLCWFN_TargetListBox.Items.Clear();
 }
 
-while (Ir < FileNameCount)
+while (FileNameIndex < FileNameCount)
 {
-String OutBoundFileNamePath = Path.GetFileName(FileNameSet[Ir]);
+String FileName = Path.GetFileName(FileNameSet[FileNameIndex]);
 
-DebugOutput.WriteLineIndented("." + OutBoundFileNamePath);
+DebugOutput.WriteLineIndented("." + FileName);
 
 if (HasListView)
 {
-LLCWFN_TargetListView.Items.Add(OutBoundFileNamePath, 0 );
+LLCWFN_TargetListView.Items.Add(FileName, 0 );
 }
 if (HasListBox)
 {
-LLCWFN_TargetListBox.Items.Add(OutBoundFileNamePath);
+LLCWFN_TargetListBox.Items.Add(FileName);
 }
 
-Ir++;
+FileNameIndex++;
 }
 LLCWFN_ErrorText = "";			
             }

@@ -44,10 +44,10 @@ internal static partial class LIB_GenTools
     TempStr = "";
     for (I=0,ILimit=PS_StringToParse.Length; I<ILimit; I++)
     {
-      String TempStrKChar = PS_StringToParse[I].ToString();
+      String CurrentCharStr = PS_StringToParse[I].ToString();
       // Each character of PS_DelimChars is a separate delimiter, so ",;" splits on either
       // character and not on the pair.
-      if (PS_DelimChars.IndexOf(TempStrKChar) != -1)
+      if (PS_DelimChars.IndexOf(CurrentCharStr) != -1)
       {
         //We found a delimiter character
         if ((TempStr != "") || (PS_OmitEmptyComponentStrings==false))
@@ -61,7 +61,7 @@ internal static partial class LIB_GenTools
       }
       else
       {
-        TempStr += TempStrKChar;
+        TempStr += CurrentCharStr;
       }
     }
 

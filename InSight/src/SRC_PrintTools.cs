@@ -96,65 +96,65 @@ class SRC_PrintTools
                 // Header layout in target units: a 60-high band plus a 5 gap, so the graph moves
                 // down by 65. The title sits between a 160-wide left logo box and a 120-wide right
                 // logo box.
-                int RGV_PRINTTITLE_LogoLogoPCNTDedUnitOffYPX = 60;
-                int RGV_PRINTTITLE_PCNTDedUnitYToImagePXoffset = 5;
+                int RGV_PRINTTITLE_HeaderBandHeightPX = 60;
+                int RGV_PRINTTITLE_HeaderToGraphGapPX = 5;
 
-                int RGV_PRINTTITLE_LogoPcntDedUnitYPX = 60;
-                int RGV_PRINTTITLE_LogoPcntDedUnitWidthPX = 160;
+                int RGV_PRINTTITLE_TitleHeightPX = 60;
+                int RGV_PRINTTITLE_LeftLogoWidthPX = 160;
 
-                int RGV_PRINTTITLE_LogoRightDedUnitHeightPX = 60;
-                int RGV_PRINTTITLE_LogoRightDedUnitWidthPX = 120;
+                int RGV_PRINTTITLE_LeftLogoHeightPX = 60;
+                int RGV_PRINTTITLE_RightLogoWidthPX = 120;
 
-                int RGV_PRINTTITLE_PCNTDedUnitYMaxXFireExtPX = 45;
+                int RGV_PRINTTITLE_RightLogoHeightPX = 45;
 
-                int RGV_PRINTTITLE_LogoPCNTDedUnitYTotalPX = RGV_PRINTTITLE_LogoLogoPCNTDedUnitOffYPX + RGV_PRINTTITLE_PCNTDedUnitYToImagePXoffset;
+                int RGV_PRINTTITLE_HeaderTotalHeightPX = RGV_PRINTTITLE_HeaderBandHeightPX + RGV_PRINTTITLE_HeaderToGraphGapPX;
 
                 // Each clamp keeps a height within the 60 band, so no header rect starts above the
                 // target rect. With the values above, none of the clamps changes anything.
-                if (RGV_PRINTTITLE_LogoPcntDedUnitYPX > RGV_PRINTTITLE_LogoLogoPCNTDedUnitOffYPX)
+                if (RGV_PRINTTITLE_TitleHeightPX > RGV_PRINTTITLE_HeaderBandHeightPX)
                 {
-                    RGV_PRINTTITLE_LogoPcntDedUnitYPX = RGV_PRINTTITLE_LogoLogoPCNTDedUnitOffYPX;
+                    RGV_PRINTTITLE_TitleHeightPX = RGV_PRINTTITLE_HeaderBandHeightPX;
                 }
-                if (RGV_PRINTTITLE_LogoRightDedUnitHeightPX > RGV_PRINTTITLE_LogoLogoPCNTDedUnitOffYPX)
+                if (RGV_PRINTTITLE_LeftLogoHeightPX > RGV_PRINTTITLE_HeaderBandHeightPX)
                 {
-                    RGV_PRINTTITLE_LogoRightDedUnitHeightPX = RGV_PRINTTITLE_LogoLogoPCNTDedUnitOffYPX;
+                    RGV_PRINTTITLE_LeftLogoHeightPX = RGV_PRINTTITLE_HeaderBandHeightPX;
                 }
-                if (RGV_PRINTTITLE_PCNTDedUnitYMaxXFireExtPX > RGV_PRINTTITLE_LogoLogoPCNTDedUnitOffYPX)
+                if (RGV_PRINTTITLE_RightLogoHeightPX > RGV_PRINTTITLE_HeaderBandHeightPX)
                 {
-                    RGV_PRINTTITLE_PCNTDedUnitYMaxXFireExtPX = RGV_PRINTTITLE_LogoLogoPCNTDedUnitOffYPX;
+                    RGV_PRINTTITLE_RightLogoHeightPX = RGV_PRINTTITLE_HeaderBandHeightPX;
                 }
 
                 // Both logo boxes start at the band bottom minus the taller of the two logo
                 // heights. Here that is max(60, 45) = 60, so both boxes begin at the top of the
                 // target rect.
-                int RGV_PRINTTITLE_PCNTDedUnitYMaxPX = RGV_PRINTTITLE_LogoRightDedUnitHeightPX;
-                if (RGV_PRINTTITLE_PCNTDedUnitYMaxXFireExtPX > RGV_PRINTTITLE_PCNTDedUnitYMaxPX)
+                int RGV_PRINTTITLE_MaxLogoHeightPX = RGV_PRINTTITLE_LeftLogoHeightPX;
+                if (RGV_PRINTTITLE_RightLogoHeightPX > RGV_PRINTTITLE_MaxLogoHeightPX)
                 {
-                    RGV_PRINTTITLE_PCNTDedUnitYMaxPX = RGV_PRINTTITLE_PCNTDedUnitYMaxXFireExtPX;
+                    RGV_PRINTTITLE_MaxLogoHeightPX = RGV_PRINTTITLE_RightLogoHeightPX;
                 }
 
                 // pixel offsets on target rect for graph
-                RectangleF RGV_PRINTTITLETitleRectangleF = new RectangleF(RGV_GraphViewTargetRect.X + RGV_PRINTTITLE_LogoPcntDedUnitWidthPX,
-                                                                          RGV_GraphViewTargetRect.Y + RGV_PRINTTITLE_LogoLogoPCNTDedUnitOffYPX - RGV_PRINTTITLE_LogoPcntDedUnitYPX,
-                                                                          RGV_GraphViewTargetRect.Width - RGV_PRINTTITLE_LogoPcntDedUnitWidthPX - RGV_PRINTTITLE_LogoRightDedUnitWidthPX,
-                                                                          RGV_PRINTTITLE_LogoPcntDedUnitYPX);
+                RectangleF RGV_PRINTTITLETitleRectangleF = new RectangleF(RGV_GraphViewTargetRect.X + RGV_PRINTTITLE_LeftLogoWidthPX,
+                                                                          RGV_GraphViewTargetRect.Y + RGV_PRINTTITLE_HeaderBandHeightPX - RGV_PRINTTITLE_TitleHeightPX,
+                                                                          RGV_GraphViewTargetRect.Width - RGV_PRINTTITLE_LeftLogoWidthPX - RGV_PRINTTITLE_RightLogoWidthPX,
+                                                                          RGV_PRINTTITLE_TitleHeightPX);
 
                 // For a target 700 wide at (x, y), the title rect is (x+160, y, 420, 60), the left
                 // logo box is (x, y, 160, 60) and the right logo box is (x+580, y, 120, 45).
                 RectangleF RGV_PRINTTITLELogoLeftTitleRectangleF = new RectangleF(RGV_GraphViewTargetRect.X,
-                                                                                  RGV_GraphViewTargetRect.Y + RGV_PRINTTITLE_LogoLogoPCNTDedUnitOffYPX - RGV_PRINTTITLE_PCNTDedUnitYMaxPX,
-                                                                                  RGV_PRINTTITLE_LogoPcntDedUnitWidthPX,
-                                                                                  RGV_PRINTTITLE_LogoRightDedUnitHeightPX);
+                                                                                  RGV_GraphViewTargetRect.Y + RGV_PRINTTITLE_HeaderBandHeightPX - RGV_PRINTTITLE_MaxLogoHeightPX,
+                                                                                  RGV_PRINTTITLE_LeftLogoWidthPX,
+                                                                                  RGV_PRINTTITLE_LeftLogoHeightPX);
 
-                RectangleF RGV_PRINTTITLELogoRightTitleRectangleF = new RectangleF(RGV_GraphViewTargetRect.X + RGV_GraphViewTargetRect.Width - RGV_PRINTTITLE_LogoRightDedUnitWidthPX,
-                                                                                   RGV_GraphViewTargetRect.Y + RGV_PRINTTITLE_LogoLogoPCNTDedUnitOffYPX - RGV_PRINTTITLE_PCNTDedUnitYMaxPX,
-                                                                                   RGV_PRINTTITLE_LogoRightDedUnitWidthPX,
-                                                                                   RGV_PRINTTITLE_PCNTDedUnitYMaxXFireExtPX);
+                RectangleF RGV_PRINTTITLELogoRightTitleRectangleF = new RectangleF(RGV_GraphViewTargetRect.X + RGV_GraphViewTargetRect.Width - RGV_PRINTTITLE_RightLogoWidthPX,
+                                                                                   RGV_GraphViewTargetRect.Y + RGV_PRINTTITLE_HeaderBandHeightPX - RGV_PRINTTITLE_MaxLogoHeightPX,
+                                                                                   RGV_PRINTTITLE_RightLogoWidthPX,
+                                                                                   RGV_PRINTTITLE_RightLogoHeightPX);
                 // adjust fro graph image
-                RGV_GraphViewTargetRect.Y = RGV_GraphViewTargetRect.Y + RGV_PRINTTITLE_LogoPCNTDedUnitYTotalPX;
+                RGV_GraphViewTargetRect.Y = RGV_GraphViewTargetRect.Y + RGV_PRINTTITLE_HeaderTotalHeightPX;
                 // The header rects above use the original Y, so this shift must stay after them. A
                 // 500-high target leaves 435 for the graph.
-                RGV_GraphViewTargetRect.Height = RGV_GraphViewTargetRect.Height - RGV_PRINTTITLE_LogoPCNTDedUnitYTotalPX;
+                RGV_GraphViewTargetRect.Height = RGV_GraphViewTargetRect.Height - RGV_PRINTTITLE_HeaderTotalHeightPX;
 
                 // print title text
                 if (_PrintTools_Title != "")

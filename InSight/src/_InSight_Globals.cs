@@ -26,11 +26,11 @@ static class _InSight_Globals
 
     // Settings live in a per-user folder named after the application under the roaming application
     // data folder.
-    string TempPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), InSight_AppName);
+    string SettingsFolderPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), InSight_AppName);
 
-    InSight_AppINIFileFQP = Path.Combine(TempPath, "WXView Reader.INI");
+    InSight_AppINIFileFQP = Path.Combine(SettingsFolderPath, "WXView Reader.INI");
 
-    LIB_FileTools.CreateDirectory(TempPath);        //49002L Fixed permissions issue on ApplicationData path
+    LIB_FileTools.CreateDirectory(SettingsFolderPath);        //49002L Fixed permissions issue on ApplicationData path
 
     // An empty file is created with Unicode encoding so later profile writes store entries as
     // UTF-16 rather than ANSI.

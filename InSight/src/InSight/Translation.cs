@@ -48,7 +48,7 @@ namespace InSight
 				StringCollection coll = new StringCollection();
 				foreach (var key in _Languages.Keys)
 				{
-					coll.Add(key.ToString());
+					coll.Add(key);
 				}
 				return coll ; 
 			}
@@ -105,17 +105,17 @@ namespace InSight
 			System.Text.RegularExpressions.Regex TagExtractor = new System.Text.RegularExpressions.Regex(@"""(?<!\\)(?<key>.*?)(?<!\\)""", RegexOptions.Compiled | RegexOptions.Singleline);
 			MatchCollection CompletedMatches = TagExtractor.Matches(FileText) ;
 			
-			Dictionary<string, string> Language = new Dictionary<string, string>() ;
+			Dictionary<string, string> LanguageTable = new Dictionary<string, string>() ;
 
 			// loop through and look for key value pairs
 			for (int index = 0; index+1 < CompletedMatches.Count; index+=2)
-				Language[CompletedMatches[index].Groups["key"].Value] = CompletedMatches[index+1].Groups["key"].Value ;
+				LanguageTable[CompletedMatches[index].Groups["key"].Value] = CompletedMatches[index+1].Groups["key"].Value ;
 
 			string LanguageName;
 
 			// Without an "Attribute:Name" entry the file name without its extension becomes the
 			// language name.
-			if (!Language.TryGetValue("Attribute:Name",out LanguageName))
+			if (!LanguageTable.TryGetValue("Attribute:Name",out LanguageName))
 			LanguageName = System.IO.Path.GetFileNameWithoutExtension(TranslationFile) ;
 	
 			// make sure the language name doesn't already exist
@@ -127,7 +127,7 @@ namespace InSight
 			}
 
 			// add the dictionary to the list of languages
-			_Languages.Add(LanguageName,Language) ;
+			_Languages.Add(LanguageName,LanguageTable) ;
 		}
 	}
 }

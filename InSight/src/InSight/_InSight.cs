@@ -17,11 +17,11 @@ namespace InSight
 
       byte GrafTrac_MajorVersion;           //These GrafTrac version parts are currently unused here
       byte GrafTrac_MinorVersion;
-      byte GrafTrac_Build;
-      string GrafTrac_VersionPrefix;
+      byte GrafTrac_Revision;
+      string GrafTrac_VersionStage;
       string GrafTrac_VersionString;
 
-      API.GrafTrac_GetGrafTracVersionInfo(out GrafTrac_MajorVersion, out GrafTrac_MinorVersion, out GrafTrac_Build, out GrafTrac_VersionPrefix, out GrafTrac_VersionString);
+      API.GrafTrac_GetGrafTracVersionInfo(out GrafTrac_MajorVersion, out GrafTrac_MinorVersion, out GrafTrac_Revision, out GrafTrac_VersionStage, out GrafTrac_VersionString);
       DebugOutput.WriteLineIndented("Active GrafTrac Version..." + GrafTrac_VersionString);
 
       // On failure StartupErrorText keeps the text set by InitGlobals_InSight and is shown after
