@@ -370,32 +370,32 @@ static class SRC_DataFileTools
             DebugOutput.WriteIndented($".Validate machine type in first line...");
 
             //  Look up the supported CI Series machine IDs
-            string[] ManufacturerIdSupportedSet = new string[] {
+            string[] MachineIdSupportedSet = new string[] {
                 "Ci3000",
                 "Ci4000",
                 "Ci5000"
             };
-            int ManufacturerIdSupportedSetIndx = 0;
-            int ManufacturerIdSupportedSetIndxLimit = ManufacturerIdSupportedSet.Length;
-            bool ManufacturerIdFound = false;
-            while ((ManufacturerIdSupportedSetIndx < ManufacturerIdSupportedSetIndxLimit) && (ManufacturerIdFound != true))
+            int MachineIdSupportedSetIndx = 0;
+            int MachineIdSupportedSetIndxLimit = MachineIdSupportedSet.Length;
+            bool MachineIdFound = false;
+            while ((MachineIdSupportedSetIndx < MachineIdSupportedSetIndxLimit) && (MachineIdFound != true))
             {
-                if (LeaderLineCheckSet[0].Contains(ManufacturerIdSupportedSet[ManufacturerIdSupportedSetIndx]))
+                if (LeaderLineCheckSet[0].Contains(MachineIdSupportedSet[MachineIdSupportedSetIndx]))
                 {
-                    ManufacturerIdFound = true;
+                    MachineIdFound = true;
                 }
                 else
                 {
-                    ManufacturerIdSupportedSetIndx++;
+                    MachineIdSupportedSetIndx++;
                 }
             }
-            if (!ManufacturerIdFound)
+            if (!MachineIdFound)
             {
                 DebugOutput.ODSN($"No valid machine ID found");
             }
             else
             {
-                DebugOutput.ODSN($"{ManufacturerIdSupportedSet[ManufacturerIdSupportedSetIndx]}");
+                DebugOutput.ODSN($"{MachineIdSupportedSet[MachineIdSupportedSetIndx]}");
                 DebugOutput.WriteLineIndented($".Check for data field header line...");
 
                 int DataFieldHeaderLineIndx;
@@ -482,12 +482,12 @@ static class SRC_DataFileTools
             // Only the first 2048 characters are examined; the first CRLF must fall within them or
             // the type stays unknown.
             int FileStartCharsRead = SR_DataFileSource.Read(FileStartChars, 0, FileStartChars.Length);
-            string FileStartCharsAsStrBuilder = LIB_GenTools.GetStringFromCharArray(FileStartChars, FileStartCharsRead);
+            string FileStartStr = LIB_GenTools.GetStringFromCharArray(FileStartChars, FileStartCharsRead);
 
-            int HeaderLineStartIndx = FileStartCharsAsStrBuilder.IndexOf("\r\n");
-            if (HeaderLineStartIndx > -1)
+            int HeaderLineEndIndx = FileStartStr.IndexOf("\r\n");
+            if (HeaderLineEndIndx > -1)
             {
-                string HeaderLineStr = FileStartCharsAsStrBuilder.Substring(0, HeaderLineStartIndx);
+                string HeaderLineStr = FileStartStr.Substring(0, HeaderLineEndIndx);
                 DebugOutput.ODSN("Header Line Found..." + HeaderLineStr);
 
                 switch (GetDataFileEncodingType(SR_DataFileSource.CurrentEncoding.GetPreamble()))
@@ -505,7 +505,7 @@ static class SRC_DataFileTools
                             GDFCT_ReturnValue = DataFileContentType.FileContent_S3TDataFileTempRAW;
                             GDFCT_ErrorText = "";
                         }
-                        else if (IsCISeriesDataFileLeader(FileStartCharsAsStrBuilder))
+                        else if (IsCISeriesDataFileLeader(FileStartStr))
                         {
                             GDFCT_ReturnValue = DataFileContentType.FileContent_CISeries_PanelPC;
                             GDFCT_ErrorText = "";
@@ -513,12 +513,12 @@ static class SRC_DataFileTools
                         break;
                     // UTF-8 files are checked as legacy Ci-Series first, then Xenotest.
                     case DataFileEncodingType.FileEncoding_UTF8:
-                        if (IsCISeriesDataFileLeader(FileStartCharsAsStrBuilder))
+                        if (IsCISeriesDataFileLeader(FileStartStr))
                         {
                             GDFCT_ReturnValue = DataFileContentType.FileContent_CISeries_Legacy;
                             GDFCT_ErrorText = "";
                         }
-                        else if (IsXenotestDataFileLeader(FileStartCharsAsStrBuilder))
+                        else if (IsXenotestDataFileLeader(FileStartStr))
                         {
                             GDFCT_ReturnValue = DataFileContentType.FileContent_Xenotest;
                             GDFCT_ErrorText = "";
@@ -1012,9 +1012,9 @@ static class SRC_DataFileTools
             int SourceLineIndex = 1;
             int SourceLineCount = LineSet.Length;
 
-            string FrameTagName = "";
-            int FrameTagCount = 0;
-            int FrameRefTagCount = 0;
+            string ClumpKey = "";
+            int ClumpReadingCount = 0;
+            int ClumpTaggedReadingCount = 0;
             string[] SourceLineSpl;
             string SourceLine;
             string SourceLineField1;
@@ -1022,19 +1022,19 @@ static class SRC_DataFileTools
             string SourceLineField3;
             string SourceLineField4;
             string SourceLineField5;
-            bool SourceLineRefTagStructureFound;
+            bool SourceLineHasTag;
             string NewFileLine;
 
             string AccumTagNameSet = "|";
             int   InvalidSourceLineStructureCount      = 0;
-            int   UnexpectedLineClumpTagCountCount     = 0;
+            int   UnexpectedClumpReadingCountCount     = 0;
             int   UnexpectedClumpTagCountCount         = 0;
             int   NoTagReadingCount                    = 0;
             int   UnrecognizedTagReadingCount          = 0;
             int   AccumTagNameSetReadingCount          = 0;
             int   AccumRefTagNameSetReadingCount       = 0;
             int   TimeRelativeFrameCount               = 0;
-            float DoTime                               = (float)0.0;
+            float TestTimeValue                        = 0.0f;
 
             #region Write new file header record
             string NewFileHeaderLineStr =
@@ -1064,9 +1064,9 @@ static class SRC_DataFileTools
             #endregion
 
             #region Write new file data records
-            // DoTime advances on every source line, skipped ones included, so TESTTIME is the
+            // TestTimeValue advances on every source line, skipped ones included, so TESTTIME is the
             // line's position less one, in steps of 1.0 (line 2 gives 0.0, line 5 gives 3.0).
-            for (; SourceLineIndex < SourceLineCount; DoTime++, SourceLineIndex++)
+            for (; SourceLineIndex < SourceLineCount; TestTimeValue++, SourceLineIndex++)
             {
                 SourceLine = LineSet[SourceLineIndex];
 
@@ -1099,12 +1099,12 @@ static class SRC_DataFileTools
 
                 // Source field 3 groups readings into clumps; the first valid line sets the first
                 // clump's key.
-                if (FrameTagName == "")
+                if (ClumpKey == "")
                 {
-                    FrameTagName = SourceLineField3;
+                    ClumpKey = SourceLineField3;
                 }
 
-                SourceLineRefTagStructureFound = false;
+                SourceLineHasTag = false;
                 if (SourceLineField5 == "")
                 {
                     NoTagReadingCount++;
@@ -1124,40 +1124,40 @@ static class SRC_DataFileTools
                 else if (SourceLineField5 == _DataFileTools_ReferenceTagName)
                 {
                     AccumRefTagNameSetReadingCount++;
-                    SourceLineRefTagStructureFound = true;
+                    SourceLineHasTag = true;
                 }
                 else
                 {
                     AccumTagNameSetReadingCount++;
-                    SourceLineRefTagStructureFound = true;
+                    SourceLineHasTag = true;
                 }
 
                 // The name set is kept as "|a|b|", and the bars on both sides stop "A" from
                 // matching inside "AB".
-                if (SourceLineRefTagStructureFound && (AccumTagNameSet.IndexOf(@"|" + SourceLineField5 + @"|", 0) == -1))
+                if (SourceLineHasTag && (AccumTagNameSet.IndexOf(@"|" + SourceLineField5 + @"|", 0) == -1))
                 {
                     AccumTagNameSet = AccumTagNameSet + SourceLineField5 + @"|";
                 }
 
                 // A change in field 3 closes the previous clump. A clump is expected to hold
                 // exactly 5 readings, of which exactly 1 carries a tag.
-                if (SourceLineField3 != FrameTagName)
+                if (SourceLineField3 != ClumpKey)
                 {
-                    if (FrameTagCount != 5)
+                    if (ClumpReadingCount != 5)
                     {
-                        if (!WriteDiagInfoLine(DiagInfoLogFileRef, $" # Line " + (SourceLineIndex + 1).ToString("0000") + "...UNEXPECTED CLUMP READING COUNT...(Expected=" + (5).ToString() + "/Actual=" + FrameTagCount.ToString() + $")..." + SourceLine, out ErrorText))
+                        if (!WriteDiagInfoLine(DiagInfoLogFileRef, $" # Line " + (SourceLineIndex + 1).ToString("0000") + "...UNEXPECTED CLUMP READING COUNT...(Expected=" + (5).ToString() + "/Actual=" + ClumpReadingCount.ToString() + $")..." + SourceLine, out ErrorText))
                         {
                             BTRDFS3T_ErrorText = ErrorText;
                             goto DoneFile;
                         }
-                        UnexpectedLineClumpTagCountCount++;
+                        UnexpectedClumpReadingCountCount++;
                     }
 
-                    if (FrameRefTagCount != 1)
+                    if (ClumpTaggedReadingCount != 1)
                     {
                         if (BTRDFS3T_ShowUnexpectedClumpTagCountAnomalyDetail)
                         {
-                            if (!WriteDiagInfoLine(DiagInfoLogFileRef, $" # Line " + (SourceLineIndex + 1).ToString("0000") + "...UNEXPECTED CLUMP TAG COUNT...(Expected=" + (1).ToString() + "/Actual=" + FrameRefTagCount.ToString() + $")..." + SourceLine, out ErrorText))
+                            if (!WriteDiagInfoLine(DiagInfoLogFileRef, $" # Line " + (SourceLineIndex + 1).ToString("0000") + "...UNEXPECTED CLUMP TAG COUNT...(Expected=" + (1).ToString() + "/Actual=" + ClumpTaggedReadingCount.ToString() + $")..." + SourceLine, out ErrorText))
                             {
                                 BTRDFS3T_ErrorText = ErrorText;
                                 goto DoneFile;
@@ -1166,22 +1166,22 @@ static class SRC_DataFileTools
                         UnexpectedClumpTagCountCount++;
                     }
 
-                    FrameTagCount = 0;
-                    FrameRefTagCount = 0;
-                    FrameTagName = SourceLineField3;
+                    ClumpReadingCount = 0;
+                    ClumpTaggedReadingCount = 0;
+                    ClumpKey = SourceLineField3;
                     TimeRelativeFrameCount++;
                 }
 
                 // The tag temperature column repeats the raw temperature only when the line
                 // carries a tag, and is empty otherwise.
-                string SourceLineField5Overall;
+                string TagTempFieldStr;
                 if (SourceLineField5 == "")
                 {
-                    SourceLineField5Overall = "";
+                    TagTempFieldStr = "";
                 }
                 else
                 {
-                    SourceLineField5Overall = SourceLineField4;
+                    TagTempFieldStr = SourceLineField4;
                 }
 
                 NewFileLine =
@@ -1189,7 +1189,7 @@ static class SRC_DataFileTools
                     _DataFileTools_SchemaINIFileDelim +
                     SourceLineField2 +
                     _DataFileTools_SchemaINIFileDelim +
-                    DoTime.ToString("0.0", CultureInfo.InvariantCulture) +
+                    TestTimeValue.ToString("0.0", CultureInfo.InvariantCulture) +
                     _DataFileTools_SchemaINIFileDelim +
                     SourceLineField3 +
                     _DataFileTools_SchemaINIFileDelim +
@@ -1197,7 +1197,7 @@ static class SRC_DataFileTools
                     _DataFileTools_SchemaINIFileDelim +
                     SourceLineField5 +
                     _DataFileTools_SchemaINIFileDelim +
-                    SourceLineField5Overall;
+                    TagTempFieldStr;
 
                 try
                 {
@@ -1209,10 +1209,10 @@ static class SRC_DataFileTools
                     goto DoneFile;
                 }
 
-                FrameTagCount++;
-                if (SourceLineRefTagStructureFound)
+                ClumpReadingCount++;
+                if (SourceLineHasTag)
                 {
-                    FrameRefTagCount++;
+                    ClumpTaggedReadingCount++;
                 }
             }
             #endregion
@@ -1226,7 +1226,7 @@ static class SRC_DataFileTools
                 $".Results summary for '" + BTRDFS3T_SourceRawFileFQP + $"'..." + DateTime.Now.ToString(),
                 "",
                 " > Total 'Invalid Source Record Structure' anomalies..." + InvalidSourceLineStructureCount.ToString() + "..." + ((float)InvalidSourceLineStructureCount / (float)TimeRelativeFrameCount * 100f).ToString() + "% of clumps..." + ((float)InvalidSourceLineStructureCount / (float)SourceReadingCount * 100f).ToString() + "% of readings",
-                " > Total 'Unexpected Clump Reading Count' anomalies...." + UnexpectedLineClumpTagCountCount.ToString() + "..." + ((float)UnexpectedLineClumpTagCountCount / (float)TimeRelativeFrameCount * 100f).ToString() + "% of clumps",
+                " > Total 'Unexpected Clump Reading Count' anomalies...." + UnexpectedClumpReadingCountCount.ToString() + "..." + ((float)UnexpectedClumpReadingCountCount / (float)TimeRelativeFrameCount * 100f).ToString() + "% of clumps",
                 " > Total 'Unexpected Clump Tag Count' anomalies........" + UnexpectedClumpTagCountCount.ToString() + "..." + ((float)UnexpectedClumpTagCountCount / (float)TimeRelativeFrameCount * 100f).ToString() + "% of clumps",
                 "",
                 " > Total 'No Tag' readings............................." + NoTagReadingCount.ToString() + "..." + ((float)NoTagReadingCount / (float)SourceReadingCount * 100f).ToString() + "% of readings",
@@ -1331,10 +1331,10 @@ static class SRC_DataFileTools
         BPADFS3T_ErrorText = "<Undefined>";
         BPADFS3T_FrameTagNameSet = Array.CreateInstance(typeof(string), 0) as string[];
 
-        string RelTimeRawDataFileDirName = Path.GetDirectoryName(BPADFS3T_TargetPhaseAlignedDataFileFQP);
-        string RelTimeRawDataFileRootName = Path.GetFileNameWithoutExtension(BPADFS3T_TargetPhaseAlignedDataFileFQP);
-        string BDCTF_DiagInfoLogFileFQP = Path.Combine(RelTimeRawDataFileDirName, RelTimeRawDataFileRootName) + @".LOG";
-        string BDCTF_TagInfoFileFQP = Path.Combine(RelTimeRawDataFileDirName, RelTimeRawDataFileRootName) + @".TAG";
+        string TargetDataFileDirName = Path.GetDirectoryName(BPADFS3T_TargetPhaseAlignedDataFileFQP);
+        string TargetDataFileRootName = Path.GetFileNameWithoutExtension(BPADFS3T_TargetPhaseAlignedDataFileFQP);
+        string BDCTF_DiagInfoLogFileFQP = Path.Combine(TargetDataFileDirName, TargetDataFileRootName) + @".LOG";
+        string BDCTF_TagInfoFileFQP = Path.Combine(TargetDataFileDirName, TargetDataFileRootName) + @".TAG";
 
         if (!LIB_FileTools.ReadTextFileLines(BPADFS3T_SourceDataFileFQP, ref LineSet, out ErrorText))
         {
@@ -1867,12 +1867,12 @@ static class SRC_DataFileTools
                         //  Define default data source field groups for graph context
                         GraphFieldGroupInfoType FieldGroup = new GraphFieldGroupInfoType();
                         int ColorPalatteIndxToBeUsed = 0;
-                        foreach (DisplayFields TagName in FrameTagNameSet)
+                        foreach (DisplayFields DisplayField in FrameTagNameSet)
                         {
                             Color DataSourceFieldColor;
 
                             // Test time is the x axis, so it gets no group or colour slot.
-                            if (TagName != DisplayFields.TestTime)
+                            if (DisplayField != DisplayFields.TestTime)
                             {
                                 string DataSourceFieldGroupName;
                                 GraphYAxisIDType GraphYAxisID;
@@ -1880,9 +1880,9 @@ static class SRC_DataFileTools
                                 bool DashedLine;
 
                                 // An unmapped field aborts graph setup rather than being skipped.
-                                if (!GetFieldToGraphInfo(TagName, out DataSourceFieldGroupName, out GraphYAxisID, out GroupInitiallyVisible, out DashedLine))
+                                if (!GetFieldToGraphInfo(DisplayField, out DataSourceFieldGroupName, out GraphYAxisID, out GroupInitiallyVisible, out DashedLine))
                                 {
-                                    ErrorText = "Field '" + TagName + "' is not supported";
+                                    ErrorText = "Field '" + DisplayField + "' is not supported";
                                     goto DONE;
                                 }
 
@@ -1896,7 +1896,7 @@ static class SRC_DataFileTools
                                 }
                                 ColorPalatteIndxToBeUsed++;
 
-                                if (!GrafTrac.API.GrafTrac_PopulateDataSourceFieldGroup(Translation.GetTranslation(DataSourceFieldGroupName), TagName.ToString(), DataSourceFieldColor, GraphYAxisID, DashedLine, out FieldGroup, out GTPDS_ErrorText))
+                                if (!GrafTrac.API.GrafTrac_PopulateDataSourceFieldGroup(Translation.GetTranslation(DataSourceFieldGroupName), DisplayField.ToString(), DataSourceFieldColor, GraphYAxisID, DashedLine, out FieldGroup, out GTPDS_ErrorText))
                                 {
                                     ErrorText = GTPDS_ErrorText;
                                     goto DONE;
@@ -1948,18 +1948,18 @@ static class SRC_DataFileTools
                                 string[] GrafContext1_DataSourceFieldGroupNameSet = new string[0];
                                 // Group names must line up with the template's groups, so fields
                                 // are walked in the same order and test time is skipped here too.
-                                foreach (DisplayFields TagName in FrameTagNameSet)
+                                foreach (DisplayFields DisplayField in FrameTagNameSet)
                                 {
-                                    if (TagName != DisplayFields.TestTime)
+                                    if (DisplayField != DisplayFields.TestTime)
                                     {
                                         string DataSourceFieldGroupName;
                                         GraphYAxisIDType GraphYAxisID;
                                         bool GroupInitiallyVisible;
                                         bool DashedLine;
 
-                                        if (!GetFieldToGraphInfo(TagName, out DataSourceFieldGroupName, out GraphYAxisID, out GroupInitiallyVisible, out DashedLine))
+                                        if (!GetFieldToGraphInfo(DisplayField, out DataSourceFieldGroupName, out GraphYAxisID, out GroupInitiallyVisible, out DashedLine))
                                         {
-                                            ErrorText = "Field '" + TagName + "' is not supported";
+                                            ErrorText = "Field '" + DisplayField + "' is not supported";
                                             goto DONE;
                                         }
 
@@ -2039,18 +2039,18 @@ static class SRC_DataFileTools
 
         //  Load preferred color palatte
         DataFileContentType AsDataFileContent;
-        string FallbackColorPalatte;
+        string FallbackColorPalatteFileName;
         if (GDFCIS_IsLegacyFile)
         {
             AsDataFileContent = DataFileContentType.FileContent_CISeries_Legacy;
-            FallbackColorPalatte = "WXView_CiLegacyData.COL";
+            FallbackColorPalatteFileName = "WXView_CiLegacyData.COL";
         }
         else
         {
             AsDataFileContent = DataFileContentType.FileContent_CISeries_PanelPC;
-            FallbackColorPalatte = "WXView_CiPanelPCData.COL";
+            FallbackColorPalatteFileName = "WXView_CiPanelPCData.COL";
         }
-        LoadPreferredColorPalatte(AsDataFileContent, FallbackColorPalatte, ref ColorPalatteColorSet);
+        LoadPreferredColorPalatte(AsDataFileContent, FallbackColorPalatteFileName, ref ColorPalatteColorSet);
 
         if (!GrafTrac.API.GrafTrac_ClearDataSourceFieldGroupInfoAndCheckboxes(GDFCIS_TargetGrafContextHandle, out GTPDS_ErrorText))
         {
@@ -2086,19 +2086,19 @@ static class SRC_DataFileTools
                     //  Define default data source field groups for graph context
                     GraphFieldGroupInfoType FieldGroup = new GraphFieldGroupInfoType();
                     int ColorPalatteIndxToBeUsed = 0;
-                    foreach (DisplayFields TagName in FrameTagNameSet)
+                    foreach (DisplayFields DisplayField in FrameTagNameSet)
                     {
                         Color DataSourceFieldColor;
-                        if (TagName != DisplayFields.TestTime)
+                        if (DisplayField != DisplayFields.TestTime)
                         {
                             string DataSourceFieldGroupName;
                             GraphYAxisIDType GraphYAxisID;
                             bool GroupInitiallyVisible;
                             bool DashedLine;
 
-                            if (!GetFieldToGraphInfo(TagName, out DataSourceFieldGroupName, out GraphYAxisID, out GroupInitiallyVisible, out DashedLine))
+                            if (!GetFieldToGraphInfo(DisplayField, out DataSourceFieldGroupName, out GraphYAxisID, out GroupInitiallyVisible, out DashedLine))
                             {
-                                GDFCIS_ErrorText = "Field '" + TagName + "' is not supported";
+                                GDFCIS_ErrorText = "Field '" + DisplayField + "' is not supported";
                                 goto DONE;
                             }
 
@@ -2112,7 +2112,7 @@ static class SRC_DataFileTools
                             }
                             ColorPalatteIndxToBeUsed++;
 
-                            if (!GrafTrac.API.GrafTrac_PopulateDataSourceFieldGroup(Translation.GetTranslation(DataSourceFieldGroupName), TagName.ToString(), DataSourceFieldColor, GraphYAxisID, DashedLine, out FieldGroup, out GTPDS_ErrorText))
+                            if (!GrafTrac.API.GrafTrac_PopulateDataSourceFieldGroup(Translation.GetTranslation(DataSourceFieldGroupName), DisplayField.ToString(), DataSourceFieldColor, GraphYAxisID, DashedLine, out FieldGroup, out GTPDS_ErrorText))
                             {
                                 GDFCIS_ErrorText = GTPDS_ErrorText;
                                 goto DONE;
@@ -2162,18 +2162,18 @@ static class SRC_DataFileTools
                         {
                             //  Update field names
                             string[] GrafContext1_DataSourceFieldGroupNameSet = new string[0];
-                            foreach (DisplayFields TagName in FrameTagNameSet)
+                            foreach (DisplayFields DisplayField in FrameTagNameSet)
                             {
-                                if (TagName != DisplayFields.TestTime)
+                                if (DisplayField != DisplayFields.TestTime)
                                 {
                                     string DataSourceFieldGroupName;
                                     GraphYAxisIDType GraphYAxisID;
                                     bool GroupInitiallyVisible;
                                     bool DashedLine;
 
-                                    if (!GetFieldToGraphInfo(TagName, out DataSourceFieldGroupName, out GraphYAxisID, out GroupInitiallyVisible, out DashedLine))
+                                    if (!GetFieldToGraphInfo(DisplayField, out DataSourceFieldGroupName, out GraphYAxisID, out GroupInitiallyVisible, out DashedLine))
                                     {
-                                        GDFCIS_ErrorText = "Field '" + TagName + "' is not supported";
+                                        GDFCIS_ErrorText = "Field '" + DisplayField + "' is not supported";
                                         goto DONE;
                                     }
 
@@ -2484,7 +2484,7 @@ static class SRC_DataFileTools
         int IrradianceFieldIndx = 9;
         int RackFieldIndx = 12;
         int RackFieldCount = 4;
-        string[] CISeriesPanelXEntries_P1 = new string[]{
+        string[] CISeriesStandardFieldNames = new string[]{
             "Date",
             "Time",
             "Test Time (h)",
@@ -2512,7 +2512,7 @@ static class SRC_DataFileTools
             "Ambient °C",
             "Lamp kW"
         };
-        string[] CISeriesPanelXEntries_P3 = new string[]
+        string[] CISeriesExtendedFieldNames = new string[]
         {
             "Water °C",
             "Water MΩ",
@@ -2522,17 +2522,17 @@ static class SRC_DataFileTools
             "Humidifier %",
             "Blower %"
         };
-        string[] CISeriesPanelXEntries_P2 = new string[]{
+        string[] CISeriesMessageFieldNames = new string[]{
             "Message"
         };
 
         #region Setup constants
         // Panel-PC data lines carry one field fewer than the header names; legacy lines do not.
         int PanelPCOmittedFieldCount = 1;
-        string DestinationFieldSchemaNameRef_TimePhaseTestTime = "Test Dose";
+        string DestinationFieldSchemaNameRef_TestDose = "Test Dose";
         string DestinationFieldSchemaNameIrradianceNameRefSet = "|340 nm|420 nm|300-400 nm|Lux|Empty|unknown|";
         string DestinationFieldSchemaNameRackRefSet = "|BPT|BST|WPT|WST|";
-        bool TablutablaCheck = false;
+        bool ExtendedFieldsPresent = false;
         #endregion
 
         FieldToForwardInfoType[] FieldToForwardInfoSet = Array.CreateInstance(typeof(FieldToForwardInfoType), 0) as FieldToForwardInfoType[];
@@ -2562,7 +2562,7 @@ static class SRC_DataFileTools
             }
 
             DebugOutput.ODIndentPlus(3);
-            DebugOutput.ODStrSet(CISeriesPanelXEntries_P1, true, 0);
+            DebugOutput.ODStrSet(CISeriesStandardFieldNames, true, 0);
             DebugOutput.ODIndentMinus(3);
 
             DebugOutput.WriteLineIndented($".Find field info header line...");
@@ -2582,7 +2582,7 @@ static class SRC_DataFileTools
                 // follow.
                 int CI_DataFileFieldCount = (CISFFHLS_Spl.Length) - 2; // Starts with 'Date;Time;' ends with ';Message;'
                 int Exp_DataFileFieldCountMin = StandardFieldCount + RackFieldCount;
-                int Exp_DataFileFieldCountMax = Exp_DataFileFieldCountMin + CISeriesPanelXEntries_P3.Length;
+                int Exp_DataFileFieldCountMax = Exp_DataFileFieldCountMin + CISeriesExtendedFieldNames.Length;
 
                 DebugOutput.Write(CI_DataFileFieldCount.ToString() + "...");
                 
@@ -2592,30 +2592,30 @@ static class SRC_DataFileTools
                 // %") and lowers the maximum to 25 so the extended check below still applies.
                 if (CI_DataFileFieldCount == Exp_DataFileFieldCountMax - 1)
                 {
-                    if (CISeriesPanelXEntries_P3[0] == "Water °C")
+                    if (CISeriesExtendedFieldNames[0] == "Water °C")
                     {
                         Exp_DataFileFieldCountMax--;
-                        Array.Resize<string>(ref CISeriesPanelXEntries_P3, CISeriesPanelXEntries_P3.Length - 1);
+                        Array.Resize<string>(ref CISeriesExtendedFieldNames, CISeriesExtendedFieldNames.Length - 1);
                     }
                 }
                 
                 if (CI_DataFileFieldCount == Exp_DataFileFieldCountMin)
                 {
                     DebugOutput.ODSN($"STANDARD");
-                    TablutablaCheck = false;
+                    ExtendedFieldsPresent = false;
                 }
                 else if (CI_DataFileFieldCount == Exp_DataFileFieldCountMax)
                 {
                     int ExtFieldIndx = 0;
-                    int ExtFieldIndxLimit = CISeriesPanelXEntries_P3.Length;
+                    int ExtFieldIndxLimit = CISeriesExtendedFieldNames.Length;
                     Boolean ExtFieldsMatched = true;
                     string ExtExpectedFieldName = "<Undefined>";
                     string ExtActualFieldName = "<Undefined>";
-                    int HeaderFieldIndx = CISeriesPanelXEntries_P1.Length;
+                    int HeaderFieldIndx = CISeriesStandardFieldNames.Length;
                     DebugOutput.ODSN($"EXTENDED");
                     while ((ExtFieldIndx < ExtFieldIndxLimit) && (ExtFieldsMatched != false))
                     {
-                        ExtExpectedFieldName = CISeriesPanelXEntries_P3[ExtFieldIndx];
+                        ExtExpectedFieldName = CISeriesExtendedFieldNames[ExtFieldIndx];
                         ExtActualFieldName = CISFFHLS_Spl[HeaderFieldIndx];
                         DebugOutput.WriteIndented($" > Extended Field -> " + ExtExpectedFieldName + $"...");
                         // When a name should contain '°' or 'Ω' but the file's text does not, the
@@ -2644,12 +2644,12 @@ static class SRC_DataFileTools
                     if (!ExtFieldsMatched)
                     {
                         BCISFDS_ErrorText = "Invalid field name found in field name info header line...Expected '" + ExtExpectedFieldName + "', Found '" + ExtActualFieldName + "'";
-                        TablutablaCheck = false;
+                        ExtendedFieldsPresent = false;
                         goto DoneFile;
                     }
                     else
                     {
-                        TablutablaCheck = true;
+                        ExtendedFieldsPresent = true;
                     }
                 }
                 else
@@ -2659,13 +2659,13 @@ static class SRC_DataFileTools
                     goto DoneFile;
                 }
                 int StdFieldIndx = 0;
-                int StdFieldIndxLimit = CISeriesPanelXEntries_P1.Length;
+                int StdFieldIndxLimit = CISeriesStandardFieldNames.Length;
                 Boolean StdFieldsMatched = false;
                 string StdExpectedFieldName = "<Undefined>";
                 string StdActualFieldName = "<Undefined>";
                 for (; StdFieldIndx < StdFieldIndxLimit; StdFieldIndx++)
                 {
-                    StdExpectedFieldName = CISeriesPanelXEntries_P1[StdFieldIndx];
+                    StdExpectedFieldName = CISeriesStandardFieldNames[StdFieldIndx];
                     StdActualFieldName = CISFFHLS_Spl[StdFieldIndx];
                     DebugOutput.WriteIndented($" > Standard Field -> " + StdExpectedFieldName + $"...");
                     // This uses the same symbol fallback as the extended names: re-decode the
@@ -2683,13 +2683,13 @@ static class SRC_DataFileTools
                     // method then forwards.
                     if (StdFieldIndx == TestDoseFieldIndx)
                     {
-                        if (!StdActualFieldName.Contains(DestinationFieldSchemaNameRef_TimePhaseTestTime))
+                        if (!StdActualFieldName.Contains(DestinationFieldSchemaNameRef_TestDose))
                         {
                             break;
                         }
                         else
                         {
-                            CISeriesPanelXEntries_P1[StdFieldIndx] = StdActualFieldName;
+                            CISeriesStandardFieldNames[StdFieldIndx] = StdActualFieldName;
                             DebugOutput.Write(StdActualFieldName + $"...");
                         }
                     }
@@ -2707,11 +2707,11 @@ static class SRC_DataFileTools
                                 // GetCIFieldToForwardInfo case. For example, "340 nm" at index 10
                                 // becomes "Irr2 340 nm" and "Lux" at index 9 becomes "Irr1 Lux".
                                 int IrrNum = StdFieldIndx - IrradianceFieldIndx;
-                                CISeriesPanelXEntries_P1[StdFieldIndx] = string.Format("Irr{0} ", IrrNum + 1) + StdActualFieldName;
+                                CISeriesStandardFieldNames[StdFieldIndx] = string.Format("Irr{0} ", IrrNum + 1) + StdActualFieldName;
                             }
                             else
                             {
-                                CISeriesPanelXEntries_P1[StdFieldIndx] = StdActualFieldName;
+                                CISeriesStandardFieldNames[StdFieldIndx] = StdActualFieldName;
                             }
                             DebugOutput.Write(StdActualFieldName + $"...");
                         }
@@ -2731,7 +2731,7 @@ static class SRC_DataFileTools
                             // "Rack2-None", which no forward-info case maps, so that column is not
                             // forwarded.
                             int RackNum = StdFieldIndx - RackFieldIndx;
-                            CISeriesPanelXEntries_P1[StdFieldIndx] = string.Format("Rack{0}-", RackNum + 1) + StdActualFieldName;
+                            CISeriesStandardFieldNames[StdFieldIndx] = string.Format("Rack{0}-", RackNum + 1) + StdActualFieldName;
                             DebugOutput.Write(StdActualFieldName + $"...");
                         }
                     }
@@ -2752,28 +2752,28 @@ static class SRC_DataFileTools
                 else
                 {
                     int CISPEI_Offs = 0;
-                    int CISPEI_Limit = CISeriesPanelXEntries_P1.Length;
-                    int Empty_Lines = 0;
-                    string[] CISeriesPanelXEntries_P1_temp = Array.CreateInstance(typeof(string), CISPEI_Limit) as string[];
+                    int CISPEI_Limit = CISeriesStandardFieldNames.Length;
+                    int EmptyNameCount = 0;
+                    string[] CISeriesStandardFieldNames_temp = Array.CreateInstance(typeof(string), CISPEI_Limit) as string[];
                     // This pass removes empty names from the standard list and moves later entries
                     // up by the number of blanks seen so far, keeping their order.
                     for (; CISPEI_Offs < CISPEI_Limit; CISPEI_Offs++)
                     {
-                        string TestField = (string)CISeriesPanelXEntries_P1[CISPEI_Offs];
+                        string TestField = CISeriesStandardFieldNames[CISPEI_Offs];
                         if (TestField != "")
                         {
-                            CISeriesPanelXEntries_P1_temp[CISPEI_Offs - Empty_Lines] = TestField;
+                            CISeriesStandardFieldNames_temp[CISPEI_Offs - EmptyNameCount] = TestField;
                         }
                         else
                         {
-                            Empty_Lines++;
+                            EmptyNameCount++;
                         }
                     }
-                    Array.Resize<string>(ref CISeriesPanelXEntries_P1, CISPEI_Limit - Empty_Lines);
-                    Array.Copy(CISeriesPanelXEntries_P1_temp, 0, CISeriesPanelXEntries_P1, 0, CISeriesPanelXEntries_P1.Length);
+                    Array.Resize<string>(ref CISeriesStandardFieldNames, CISPEI_Limit - EmptyNameCount);
+                    Array.Copy(CISeriesStandardFieldNames_temp, 0, CISeriesStandardFieldNames, 0, CISeriesStandardFieldNames.Length);
                     DebugOutput.ODIndentPlus(3);
                     int CIFTFITSR_Offs = 0;
-                    int CIFTFITSR_Limit = CISeriesPanelXEntries_P1.Length;
+                    int CIFTFITSR_Limit = CISeriesStandardFieldNames.Length;
                     int CIFTFITSR_FieldOffsInCISFFHLSSpl = 0;
                     // Every remaining name advances the column offset, including ones that are not
                     // forwarded (Date, Time, RS, Phase #, ...). Offsets therefore stay tied to the
@@ -2781,19 +2781,19 @@ static class SRC_DataFileTools
                     // forward set.
                     for (; CIFTFITSR_Offs < CIFTFITSR_Limit; CIFTFITSR_Offs++)
                     {
-                        string ACIFTFITS_OrigHeaderID = CISeriesPanelXEntries_P1[CIFTFITSR_Offs];
+                        string ACIFTFITS_OrigHeaderID = CISeriesStandardFieldNames[CIFTFITSR_Offs];
                         AddCIFieldToForwardInfoToSet(ACIFTFITS_OrigHeaderID, CIFTFITSR_FieldOffsInCISFFHLSSpl, ref FieldToForwardInfoSet, ref BCISFDS_FlatFileFieldNameSet);
                         CIFTFITSR_FieldOffsInCISFFHLSSpl++;
                     }
                     // Extended names are forwarded only when the header matched the extended
                     // layout. They continue the same offset count after the standard names.
-                    if (TablutablaCheck)
+                    if (ExtendedFieldsPresent)
                     {
                         CIFTFITSR_Offs = 0;
-                        CIFTFITSR_Limit = CISeriesPanelXEntries_P3.Length;
+                        CIFTFITSR_Limit = CISeriesExtendedFieldNames.Length;
                         for (; CIFTFITSR_Offs < CIFTFITSR_Limit; CIFTFITSR_Offs++)
                         {
-                            string ACIFTFITS_OrigHeaderID = CISeriesPanelXEntries_P3[CIFTFITSR_Offs];
+                            string ACIFTFITS_OrigHeaderID = CISeriesExtendedFieldNames[CIFTFITSR_Offs];
                             AddCIFieldToForwardInfoToSet(ACIFTFITS_OrigHeaderID, CIFTFITSR_FieldOffsInCISFFHLSSpl, ref FieldToForwardInfoSet, ref BCISFDS_FlatFileFieldNameSet);
                             CIFTFITSR_FieldOffsInCISFFHLSSpl++;
                         }
@@ -2801,10 +2801,10 @@ static class SRC_DataFileTools
                     // "Message" has no forward-info case, so it is never forwarded. It still
                     // advances the offset count.
                     CIFTFITSR_Offs = 0;
-                    CIFTFITSR_Limit = CISeriesPanelXEntries_P2.Length;
+                    CIFTFITSR_Limit = CISeriesMessageFieldNames.Length;
                     for (; CIFTFITSR_Offs < CIFTFITSR_Limit; CIFTFITSR_Offs++)
                     {
-                        string ACIFTFITS_OrigHeaderID = CISeriesPanelXEntries_P2[CIFTFITSR_Offs];
+                        string ACIFTFITS_OrigHeaderID = CISeriesMessageFieldNames[CIFTFITSR_Offs];
                         AddCIFieldToForwardInfoToSet(ACIFTFITS_OrigHeaderID, CIFTFITSR_FieldOffsInCISFFHLSSpl, ref FieldToForwardInfoSet, ref BCISFDS_FlatFileFieldNameSet);
                         CIFTFITSR_FieldOffsInCISFFHLSSpl++;
                     }
@@ -2820,28 +2820,28 @@ static class SRC_DataFileTools
                     #region Write new file header record
                     // This is the last valid index, not a count; the loops below run to it
                     // inclusively and add a delimiter after every field except the last.
-                    int NewFileFieldNameSetLength = BCISFDS_FlatFileFieldNameSet.Length - 1;
+                    int NewFileFieldNameSetLastOffs = BCISFDS_FlatFileFieldNameSet.Length - 1;
                     int NewFileFieldNameSetOffs = 0;
                     // This is the field count a data line must have to be converted: standard +
                     // optional extended + message names. Panel-PC files expect one fewer.
-                    int CISPEP1_Len = CISeriesPanelXEntries_P1.Length;
-                    if (TablutablaCheck)
+                    int ExpectedDataFieldCount = CISeriesStandardFieldNames.Length;
+                    if (ExtendedFieldsPresent)
                     {
-                        CISPEP1_Len += CISeriesPanelXEntries_P3.Length;
+                        ExpectedDataFieldCount += CISeriesExtendedFieldNames.Length;
                     }
-                    CISPEP1_Len += CISeriesPanelXEntries_P2.Length;
+                    ExpectedDataFieldCount += CISeriesMessageFieldNames.Length;
 
                     if (!BCISFDS_IsLegacyFile)
                     {
-                        CISPEP1_Len -= PanelPCOmittedFieldCount;
+                        ExpectedDataFieldCount -= PanelPCOmittedFieldCount;
                     }
 
                     NewFileFieldNameSetOffs = 0;
                     string NewFileHeaderLineStr = "";
-                    for (; NewFileFieldNameSetOffs <= NewFileFieldNameSetLength; NewFileFieldNameSetOffs++)
+                    for (; NewFileFieldNameSetOffs <= NewFileFieldNameSetLastOffs; NewFileFieldNameSetOffs++)
                     {
                         NewFileHeaderLineStr += BCISFDS_FlatFileFieldNameSet[NewFileFieldNameSetOffs].ToString();
-                        if (NewFileFieldNameSetOffs < NewFileFieldNameSetLength)
+                        if (NewFileFieldNameSetOffs < NewFileFieldNameSetLastOffs)
                         {
                             NewFileHeaderLineStr += _DataFileTools_CISeries_FieldDelim;
                         }
@@ -2873,7 +2873,7 @@ static class SRC_DataFileTools
                             }
                         }
 
-                        int ParseResult = LIB_GenTools.ParseString(DataFileLine, _DataFileTools_CISeries_FieldDelim, out string[] FIELD_ELR_FieldParts_Spl, true);
+                        int ParseResult = LIB_GenTools.ParseString(DataFileLine, _DataFileTools_CISeries_FieldDelim, out string[] DataFileLineSpl, true);
                         // This is the parsed part count minus one, compared against the expected
                         // field count below.
                         int DataFileLineFieldCount = ParseResult - 1;
@@ -2882,15 +2882,15 @@ static class SRC_DataFileTools
                         // If the header has a "Message" column and this line's value there is
                         // empty, the count is raised by one. Lines with and without a message text
                         // can then both pass the count check.
-                        string DataFileFields = LineSet[FieldInfoLineIndx];
-                        string[] CheckMessageField = DataFileFields.Split(new char[] { ';' });
-                        int MessageFieldNum = Array.IndexOf(CheckMessageField, "Message");
-                        if (MessageFieldNum > 0)
+                        string FieldInfoLine = LineSet[FieldInfoLineIndx];
+                        string[] FieldInfoNames = FieldInfoLine.Split(new char[] { ';' });
+                        int MessageFieldIndx = Array.IndexOf(FieldInfoNames, "Message");
+                        if (MessageFieldIndx > 0)
                         {
                             string[] CheckRow = DataFileLine.Split(new char[] { ';' });
-                            if (CheckRow.Length > MessageFieldNum)
+                            if (CheckRow.Length > MessageFieldIndx)
                             {
-                                if (CheckRow[MessageFieldNum] == "")
+                                if (CheckRow[MessageFieldIndx] == "")
                                 {
                                     DataFileLineFieldCount += 1;
                                 }
@@ -2900,7 +2900,7 @@ static class SRC_DataFileTools
                         
                         // Lines with any other field count are skipped and only tallied as bad;
                         // they never stop the conversion.
-                        if (DataFileLineFieldCount != CISPEP1_Len)
+                        if (DataFileLineFieldCount != ExpectedDataFieldCount)
                         {
                             BadLines++;
                         }
@@ -2908,11 +2908,11 @@ static class SRC_DataFileTools
                         {
                             NewFileHeaderLineStr = "";
                             NewFileFieldNameSetOffs = 0;
-                            for (; NewFileFieldNameSetOffs <= NewFileFieldNameSetLength; NewFileFieldNameSetOffs++)
+                            for (; NewFileFieldNameSetOffs <= NewFileFieldNameSetLastOffs; NewFileFieldNameSetOffs++)
                             {
                                 // The forward set is parallel to the flat-file field name set, so
                                 // entry N gives the source column written as output column N.
-                                string FieldData = FIELD_ELR_FieldParts_Spl[FieldToForwardInfoSet[NewFileFieldNameSetOffs].FieldOffsInDataCompSet];
+                                string FieldData = DataFileLineSpl[FieldToForwardInfoSet[NewFileFieldNameSetOffs].FieldOffsInDataCompSet];
                                 if (FieldToForwardInfoSet[NewFileFieldNameSetOffs].FieldRequiresNumericFilter)
                                 {
                                     // Numeric fields change ',' to '.' to agree with
@@ -2920,7 +2920,7 @@ static class SRC_DataFileTools
                                     FieldData = FieldData.Replace(',', '.');
                                 }
                                 NewFileHeaderLineStr += FieldData;
-                                if (NewFileFieldNameSetOffs < NewFileFieldNameSetLength)
+                                if (NewFileFieldNameSetOffs < NewFileFieldNameSetLastOffs)
                                 {
                                     NewFileHeaderLineStr += _DataFileTools_CISeries_FieldDelim;
                                 }
@@ -3282,23 +3282,23 @@ static class SRC_DataFileTools
     /// This has the same parallel-array rule as the Ci-Series version, but names are mapped with
     /// the Xenotest table.
     /// </summary>
-    private static bool AddXenotestFieldToForwardInfoToSet(string ACIFTFITS_OrigHeaderID, int ACIFTFITS_OffsInDataCompSet, ref FieldToForwardInfoType[] ACIFTFITS_FieldToForwardInfoSet, ref DisplayFields[] ACIFTFITS_FieldToForwardNameSet)
+    private static bool AddXenotestFieldToForwardInfoToSet(string AXFTFITS_OrigHeaderID, int AXFTFITS_OffsInDataCompSet, ref FieldToForwardInfoType[] AXFTFITS_FieldToForwardInfoSet, ref DisplayFields[] AXFTFITS_FieldToForwardNameSet)
     {
         bool ReturnValue = false;
 
         DisplayFields FieldSchemaName;
         Boolean FieldRequiresNumericFilter;
-        if (GetXenotestFieldToForwardInfo(ACIFTFITS_OrigHeaderID, out FieldSchemaName, out FieldRequiresNumericFilter))
+        if (GetXenotestFieldToForwardInfo(AXFTFITS_OrigHeaderID, out FieldSchemaName, out FieldRequiresNumericFilter))
         {
             try
             {
-                Array.Resize<FieldToForwardInfoType>(ref ACIFTFITS_FieldToForwardInfoSet, ACIFTFITS_FieldToForwardInfoSet.Length + 1);
-                Array.Resize<DisplayFields>(ref ACIFTFITS_FieldToForwardNameSet, ACIFTFITS_FieldToForwardNameSet.Length + 1);
-                int Indx = ACIFTFITS_FieldToForwardInfoSet.Length - 1;
-                ACIFTFITS_FieldToForwardInfoSet[Indx].FieldOrigHeaderID = ACIFTFITS_OrigHeaderID;
-                ACIFTFITS_FieldToForwardInfoSet[Indx].FieldOffsInDataCompSet = ACIFTFITS_OffsInDataCompSet;
-                ACIFTFITS_FieldToForwardInfoSet[Indx].FieldRequiresNumericFilter = FieldRequiresNumericFilter;
-                ACIFTFITS_FieldToForwardNameSet[Indx] = FieldSchemaName;
+                Array.Resize<FieldToForwardInfoType>(ref AXFTFITS_FieldToForwardInfoSet, AXFTFITS_FieldToForwardInfoSet.Length + 1);
+                Array.Resize<DisplayFields>(ref AXFTFITS_FieldToForwardNameSet, AXFTFITS_FieldToForwardNameSet.Length + 1);
+                int Indx = AXFTFITS_FieldToForwardInfoSet.Length - 1;
+                AXFTFITS_FieldToForwardInfoSet[Indx].FieldOrigHeaderID = AXFTFITS_OrigHeaderID;
+                AXFTFITS_FieldToForwardInfoSet[Indx].FieldOffsInDataCompSet = AXFTFITS_OffsInDataCompSet;
+                AXFTFITS_FieldToForwardInfoSet[Indx].FieldRequiresNumericFilter = FieldRequiresNumericFilter;
+                AXFTFITS_FieldToForwardNameSet[Indx] = FieldSchemaName;
                 ReturnValue = true;
             }
             catch (Exception TheException)
@@ -3315,119 +3315,119 @@ static class SRC_DataFileTools
     /// header pattern.
     /// </summary>
     private static bool GetXenotestFieldToForwardInfo(
-        string GCISFTFI_HeaderFieldID,
-        out DisplayFields GCISFTFI_FieldSchemaName,
-        out Boolean GCISFTFI_FieldRequiresNumericFilter
+        string GXFTFI_HeaderFieldID,
+        out DisplayFields GXFTFI_FieldSchemaName,
+        out Boolean GXFTFI_FieldRequiresNumericFilter
     )
     {
         bool ReturnValue = true;
 
         #region Setup schemaname and numericfilter info and filter out fields we're not interested in
-        switch (GCISFTFI_HeaderFieldID)
+        switch (GXFTFI_HeaderFieldID)
         {
             case "":
-                GCISFTFI_FieldSchemaName = DisplayFields.TestTime;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.TestTime;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "CHT":
-                GCISFTFI_FieldSchemaName = DisplayFields.CHT;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.CHT;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "BPT":
-                GCISFTFI_FieldSchemaName = DisplayFields.BPT;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.BPT;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "BST":
-                GCISFTFI_FieldSchemaName = DisplayFields.BST;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.BST;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "r.H.":
-                GCISFTFI_FieldSchemaName = DisplayFields.RH;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.RH;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "Irr":
-                GCISFTFI_FieldSchemaName = DisplayFields.Irr;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Irr;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "340 nm":
-                GCISFTFI_FieldSchemaName = DisplayFields.Irr_340nm;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Irr_340nm;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "420 nm":
-                GCISFTFI_FieldSchemaName = DisplayFields.Irr_420nm;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Irr_420nm;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "300-400 nm":
-                GCISFTFI_FieldSchemaName = DisplayFields.Irr_300_400nm;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Irr_300_400nm;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "300-800 nm":
-                GCISFTFI_FieldSchemaName = DisplayFields.Irr_300_800nm;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Irr_300_800nm;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "Lux":
-                GCISFTFI_FieldSchemaName = DisplayFields.Irr_Lux;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Irr_Lux;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "kLux":
-                GCISFTFI_FieldSchemaName = DisplayFields.Irr_kLux;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Irr_kLux;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "Flap":
-                GCISFTFI_FieldSchemaName = DisplayFields.Flap;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Flap;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "Heater":
-                GCISFTFI_FieldSchemaName = DisplayFields.HeaterControl;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.HeaterControl;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "Humidifier":
-                GCISFTFI_FieldSchemaName = DisplayFields.RHControl;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.RHControl;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "Lamp":
-                GCISFTFI_FieldSchemaName = DisplayFields.LampPower;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.LampPower;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "Fanspeed":
-                GCISFTFI_FieldSchemaName = DisplayFields.FanSpeed;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.FanSpeed;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "Fan control":
-                GCISFTFI_FieldSchemaName = DisplayFields.FanControl;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.FanControl;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "34 Left":
-                GCISFTFI_FieldSchemaName = DisplayFields.Irr34Left;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Irr34Left;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "34 Center":
-                GCISFTFI_FieldSchemaName = DisplayFields.Irr34Center;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Irr34Center;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "34 Right":
-                GCISFTFI_FieldSchemaName = DisplayFields.Irr34Right;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Irr34Right;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "42 Left":
-                GCISFTFI_FieldSchemaName = DisplayFields.Irr42Left;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.Irr42Left;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "BST static":
-                GCISFTFI_FieldSchemaName = DisplayFields.BSTStatic;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.BSTStatic;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "Cooling unit":
-                GCISFTFI_FieldSchemaName = DisplayFields.CoolingUnit;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.CoolingUnit;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             case "Water temp.":
-                GCISFTFI_FieldSchemaName = DisplayFields.WaterTemp;
-                GCISFTFI_FieldRequiresNumericFilter = true;
+                GXFTFI_FieldSchemaName = DisplayFields.WaterTemp;
+                GXFTFI_FieldRequiresNumericFilter = true;
                 break;
             default:
-                GCISFTFI_FieldSchemaName = DisplayFields.Unknown;
-                GCISFTFI_FieldRequiresNumericFilter = false;
+                GXFTFI_FieldSchemaName = DisplayFields.Unknown;
+                GXFTFI_FieldRequiresNumericFilter = false;
                 ReturnValue = false;
                 break;
         }
@@ -3551,67 +3551,67 @@ static class SRC_DataFileTools
             sw.WriteLine(NewFileHeaderLineStr);
 
             Regex data_file_line_check = new Regex(DataFileLineCheckRegEx, RegexOptions.Compiled | RegexOptions.CultureInvariant);
-            double daily_total = 0;
-            DateTime first_record = DateTime.Now;
-            DateTime this_record = first_record;
+            double test_time_hours = 0;
+            DateTime prev_record = DateTime.Now;
+            DateTime this_record = prev_record;
             TimeSpan last_diff = TimeSpan.Zero;
             TimeSpan this_diff = last_diff;
-            bool dataset_changes = false;
-            bool isMachineStopped = true;
+            bool all_readings_zero = false;
+            bool isFirstRecord = true;
             MatchCollection chk_matches = data_file_line_check.Matches(file_content);
-            foreach (Match time_match in chk_matches)
+            foreach (Match line_match in chk_matches)
             {
                 // Source timestamps are day.month.year with a 24-hour clock without a leading zero
                 // on the hour.
-                this_record = DateTime.ParseExact(time_match.Groups["date"].Value + " " + time_match.Groups["time"].Value,
+                this_record = DateTime.ParseExact(line_match.Groups["date"].Value + " " + line_match.Groups["time"].Value,
                     "dd.MM.yyyy H:mm:ss", CultureInfo.InvariantCulture);
                 // On the first matched line the reference time is that line itself, so its delta
                 // is zero.
-                if (isMachineStopped)
-                    first_record = this_record;
+                if (isFirstRecord)
+                    prev_record = this_record;
 
-                // first_record is moved to this record at the end of each pass, so this is the gap
+                // prev_record is moved to this record at the end of each pass, so this is the gap
                 // to the previous line, not to the start.
-                this_diff = this_record.Subtract(first_record);
-                if ((this_diff != last_diff) || isMachineStopped)
+                this_diff = this_record.Subtract(prev_record);
+                if ((this_diff != last_diff) || isFirstRecord)
                 {
-                    if (time_match.Groups["cht"].Value.Trim() == "0,0" && time_match.Groups["panel"].Value.Trim() == "0,0" &&
-                        time_match.Groups["rh"].Value.Trim() == "0,0" && time_match.Groups["irr"].Value.Trim() == "0,0" &&
-                        time_match.Groups["flap"].Value.Trim() == "0" && time_match.Groups["heater"].Value.Trim() == "0" &&
-                        time_match.Groups["humidifier"].Value.Trim() == "0" && time_match.Groups["lamp"].Value.Trim() == "0,0" &&
-                        time_match.Groups["fanspeed"].Value.Trim() == "0" && time_match.Groups["fancontrol"].Value.Trim() == "0,0")
+                    if (line_match.Groups["cht"].Value.Trim() == "0,0" && line_match.Groups["panel"].Value.Trim() == "0,0" &&
+                        line_match.Groups["rh"].Value.Trim() == "0,0" && line_match.Groups["irr"].Value.Trim() == "0,0" &&
+                        line_match.Groups["flap"].Value.Trim() == "0" && line_match.Groups["heater"].Value.Trim() == "0" &&
+                        line_match.Groups["humidifier"].Value.Trim() == "0" && line_match.Groups["lamp"].Value.Trim() == "0,0" &&
+                        line_match.Groups["fanspeed"].Value.Trim() == "0" && line_match.Groups["fancontrol"].Value.Trim() == "0,0")
                     {
-                        dataset_changes = true;
+                        all_readings_zero = true;
                     }
                 }
                 // The running sum of gaps gives test time in hours. For example, lines at
                 // 10:00:00, 10:00:30 and 10:01:30 write 0, 0.00833 and 0.025.
-                daily_total += this_diff.TotalHours;
+                test_time_hours += this_diff.TotalHours;
 
                 // Column order must match FlatFileFieldNameSet: test time, then the ten fixed
                 // fields, then any optional ones.
-                string NewFileHeaderLineItemStr = daily_total + ";" + time_match.Groups["cht"].Value.Trim()
-                    + ";" + time_match.Groups["panel"].Value.Trim() + ";" + time_match.Groups["rh"].Value.Trim()
-                    + ";" + time_match.Groups["irr"].Value.Trim() + ";" + time_match.Groups["flap"].Value.Trim()
-                    + ";" + time_match.Groups["heater"].Value.Trim() + ";" + time_match.Groups["humidifier"].Value.Trim()
-                    + ";" + time_match.Groups["lamp"].Value.Trim() + ";" + time_match.Groups["fanspeed"].Value.Trim()
-                    + ";" + time_match.Groups["fancontrol"].Value.Trim();
+                string NewFileDataLineStr = test_time_hours + ";" + line_match.Groups["cht"].Value.Trim()
+                    + ";" + line_match.Groups["panel"].Value.Trim() + ";" + line_match.Groups["rh"].Value.Trim()
+                    + ";" + line_match.Groups["irr"].Value.Trim() + ";" + line_match.Groups["flap"].Value.Trim()
+                    + ";" + line_match.Groups["heater"].Value.Trim() + ";" + line_match.Groups["humidifier"].Value.Trim()
+                    + ";" + line_match.Groups["lamp"].Value.Trim() + ";" + line_match.Groups["fanspeed"].Value.Trim()
+                    + ";" + line_match.Groups["fancontrol"].Value.Trim();
 
                 if (irr34left != "")
                 {
-                    NewFileHeaderLineItemStr += ";" + time_match.Groups["irr34left"].Value.Trim();
+                    NewFileDataLineStr += ";" + line_match.Groups["irr34left"].Value.Trim();
                 }
                 if (irr34center != "")
                 {
-                    NewFileHeaderLineItemStr += ";" + time_match.Groups["irr34center"].Value.Trim();
+                    NewFileDataLineStr += ";" + line_match.Groups["irr34center"].Value.Trim();
                 }
                 if (irr34right != "")
                 {
-                    NewFileHeaderLineItemStr += ";" + time_match.Groups["irr34right"].Value.Trim();
+                    NewFileDataLineStr += ";" + line_match.Groups["irr34right"].Value.Trim();
                 }
                 if (irr42left != "")
                 {
-                    NewFileHeaderLineItemStr += ";" + time_match.Groups["irr42left"].Value.Trim();
+                    NewFileDataLineStr += ";" + line_match.Groups["irr42left"].Value.Trim();
                 }
                 if (opt != "")
                 {
@@ -3619,35 +3619,35 @@ static class SRC_DataFileTools
                     // stays numeric; any other text passes through unchanged.
                     if (opt == "Cooling unit")
                     {
-                        if (time_match.Groups["opt"].Value.Trim() == "ON")
+                        if (line_match.Groups["opt"].Value.Trim() == "ON")
                         {
-                            NewFileHeaderLineItemStr += ";100";
+                            NewFileDataLineStr += ";100";
                         }
-                        else if (time_match.Groups["opt"].Value.Trim() == "OFF")
+                        else if (line_match.Groups["opt"].Value.Trim() == "OFF")
                         {
-                            NewFileHeaderLineItemStr += ";0";
+                            NewFileDataLineStr += ";0";
                         }
                         else
                         {
-                            NewFileHeaderLineItemStr += ";" + time_match.Groups["opt"].Value.Trim();
+                            NewFileDataLineStr += ";" + line_match.Groups["opt"].Value.Trim();
                         }
                     }
                     else
                     {
-                        NewFileHeaderLineItemStr += ";" + time_match.Groups["opt"].Value.Trim();
+                        NewFileDataLineStr += ";" + line_match.Groups["opt"].Value.Trim();
                     }
                 }
                 // Every ',' in the line becomes '.', which turns decimal commas into the
                 // "DecimalSymbol=." form the schema declares.
-                sw.WriteLine(NewFileHeaderLineItemStr.Replace(",", "."));
-                first_record = this_record;
+                sw.WriteLine(NewFileDataLineStr.Replace(",", "."));
+                prev_record = this_record;
                 last_diff = this_diff;
 
-                if (isMachineStopped)
-                    isMachineStopped = false;
+                if (isFirstRecord)
+                    isFirstRecord = false;
 
-                if (dataset_changes)
-                    dataset_changes = false;
+                if (all_readings_zero)
+                    all_readings_zero = false;
             }
         }
 
